@@ -1,0 +1,115 @@
+using UnityEngine;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Net.Sockets;
+using System.Net;
+
+/// <summary>
+/// Found through GetInstance. One object runs the periodic connectivity check.
+/// </summary>
+public class HTTP : BaseMonoBehaviour<HTTP> {
+	private Socket socket;
+	private IPAddress ip;
+    private IPEndPoint ipe;
+	private IAsyncResult result;
+
+    /// <summary>
+    /// Static flag. The connect callback sets it true, and a ping timeout sets it false.
+    /// </summary>
+    public static bool connect = false;
+    void Start()
+    {
+        // Keeps this object across scene loads so the ping coroutine keeps running.
+        DontDestroyOnLoad(gameObject);
+
+		socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+		ip = IPAddress.Parse("203.0.113.10");
+		ipe = new IPEndPoint(ip, int.Parse("8988"));
+        StartCoroutine(ping());
+    }
+
+    Vector3 mousePos()
+    {
+        if (Camera.main == null)
+            return Vector3.zero;
+        return Camera.main.transform.localPosition;
+    }
+
+    /// <summary>
+    /// Always sends POST, with the form body and the UUID header.
+    /// </summary>
+    public void post(string url, Dictionary<string, string> param, Const.HttpDelegate callback)
+    {
+        StartCoroutine(request(url, param, callback, "POST"));
+    }
+
+    IEnumerator request(string url, Dictionary<string, string> param, Const.HttpDelegate callback, string method)
+    {
+        WWW www;
+        if (method == "GET")
+        {
+            www = new WWW(url);
+        }
+        else
+        {
+            // This query string is built only for the log line; the form body is what gets sent.
+            string query = "/?";
+            WWWForm form = new WWWForm();
+            foreach (string key in param.Keys)
+            {
+                form.AddField(key, param[key]);
+                query += key + "=" + param[key] + "&";
+            }
+            Dictionary<string, string> headers = new Dictionary<string, string>();
+            headers.Add("UUID", Const.Session.userId.ToString());
+            headers.Add("X-Client-Tag", "CLIENT_TAG_PLACEHOLDER");
+            // Substring drops the trailing "&", so {a:1} logs "/?a=1", followed by the userId.
+            Debug.Log("send: " + url + query.Substring(0, query.Length - 1) + "&userId=" + Const.Session.userId);
+            www = new WWW(url, form.data, headers);
+        }
+        yield return www;
+        // On a network error a tip is shown and the callback is not invoked.
+        if (www.error != null)
+        {
+            UIDialog.instance.tips("网络异常，请稍后再试。\n" + www.error);
+        }
+        else
+        {
+            // The reply is split on '|' and the pieces are handed to the callback in order.
+            string[] ret = www.text.Split('|');
+            if (callback != null)
+            {
+                callback(ret);
+            }
+        }
+    }
+
+    IEnumerator ping()
+    {
+        // Each check waits 20 s and then up to 5000 ms for the connect. It repeats by starting a
+        // new coroutine.
+        yield return new WaitForSeconds(20);
+        result = socket.BeginConnect(ipe, new AsyncCallback(connectCallback), socket);
+        bool success = result.AsyncWaitHandle.WaitOne(5000, true);
+        if (!success)
+        {
+            connect = false;
+            Debug.LogError("connect Time Out");
+        }
+        else
+        {
+            Recv.time_save();
+        }
+        StartCoroutine(ping());
+    }
+
+	void connectCallback(IAsyncResult asyncConnect)
+	{
+		connect = true;
+		// Disconnect(true) lets the same socket be connected again on the next ping.
+		socket.EndConnect(result);
+		socket.Disconnect (true);
+		result = null;
+	}
+}

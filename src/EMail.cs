@@ -89,6 +89,31 @@ public class EMail : UIDialogBase {
         });
     }
 
+    public void detial(string id) {
+        did = int.Parse(id);
+        __go_mail_list.SetActive(false);
+        __go_mail_content.SetActive(true);
+        __txt_title.text = elemList[id].title;
+        __txt_content.text = elemList[id].content;
+        elemList[id].__img_new.gameObject.SetActive(false);
+        // One slot per attachment key, as in Reward: exp, gold and diamond show their amount; item,
+        // role and boat are ids and show 1.
+        JsonData attach = elemList[id].attach;
+        int num = 0;
+        foreach (GameObject go in __go_items) go.SetActive(false);
+        if (attach.IsObject) foreach (string key in attach.Keys) {
+            int val = int.Parse(attach[key].ToString());
+            string icon = key == "exp" ? "Icon_Exp" : key == "gold" ? "Icon_Gold" : "Icon_Diamonds";
+            if (key == "item") icon = Conf.item(val).icon;
+            if (key == "role") icon = Conf.role(val).icon;
+            if (key == "boat") icon = Conf.boat(val).iconphoto;
+            __go_items[num].SetActive(true);
+            Atlas.setName(__go_items[num].transform.FindChild("icon").GetComponent<Image>(), icon, 80);
+            __go_items[num].transform.FindChild("num").GetComponent<Text>().text = (key == "item" || key == "role" || key == "boat") ? "1" : val.ToString();
+            num++;
+        }
+    }
+
     void evt_hide_content(GameObject go, String args) {
         __go_mail_list.SetActive(true);
         __go_mail_content.SetActive(false);

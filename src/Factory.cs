@@ -6,6 +6,7 @@ using entity;
 using common;
 using Spine;
 using AnimationState = Spine.AnimationState;
+using Atlas = common.Atlas;
 
 public partial class Factory : MonoBehaviour {
 	public GameObject __go_list;

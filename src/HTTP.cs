@@ -24,7 +24,7 @@ public class HTTP : BaseMonoBehaviour<HTTP> {
         DontDestroyOnLoad(gameObject);
 
 		socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-		ip = IPAddress.Parse("203.0.113.10");
+		ip = Array.Find(Dns.GetHostAddresses(Const.NET.APP_IP), a => a.AddressFamily == AddressFamily.InterNetwork);
 		ipe = new IPEndPoint(ip, int.Parse("8988"));
         StartCoroutine(ping());
     }

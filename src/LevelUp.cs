@@ -4,6 +4,7 @@ using UnityEngine.UI;
 using DG.Tweening;
 using LitJson;
 using libs.entity;
+using entity;
 
 /// <summary>
 /// Level-up popup that also grants that level's gold and item rewards, so setData must run once per

@@ -118,7 +118,7 @@ public class Order : MonoBehaviour {
 	/// Tops the queue up to master*2+1 orders. For example master 2 with 3 queued adds 2, and
 	/// nothing is added once the count is already at or above the cap.
 	/// </summary>
-	public void orderList (int delay) {
+	public void orderList (int delay = 0) {
 		Dictionary<int, OrderVo> __config = BaseEntity<OrderVo>.list;
 		int order = Build.instance.master * 2 + 1;
 		int slevel = UserData.instance.level;

@@ -17,6 +17,17 @@ public class UICloud : MonoBehaviour
         instance = this;
     }
         
+    public void display()
+    {
+        this.gameObject.SetActive(true);
+        __img_sky.gameObject.SetActive(true);
+        // The clouds part to both sides during the 2 s opening pan.
+        for (int i = 0; i < __img_cloud.Length; i++)
+        {
+            __img_cloud[i].transform.DOLocalMoveX(__img_cloud[i].transform.localPosition.x + (i % 2 == 0 ? -800f : 800f), 2f, false);
+        }
+    }
+
     public void close()
     {
         this.gameObject.SetActive(false);

@@ -8,7 +8,7 @@ public class UploadFile : MonoBehaviour
     /// </summary>
     static UploadFile Instance;
 
-    private string url = "http://192.168.1.200:8988/upload.php";
+    private string url = Const.NET.UPLOAD_FILE;
     string path = Application.persistentDataPath + "/ceshi.png";
 
     void Awake()

@@ -1,0 +1,15 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public partial class Enter {
+
+    /// <summary>
+    /// 显示提示文字，两秒后隐藏
+    /// </summary>
+    public void tips(string msg)
+    {
+        __txt_tips.gameObject.SetActive(true);
+        __txt_tips.GetComponentsInChildren<Text>()[0].text = msg;
+        Invoke("fp", 2f);
+    }
+}

@@ -337,7 +337,6 @@ public class Util
 		BinaryWriter bw = new BinaryWriter (sw.BaseStream);
 		bw.Write (context);
 		bw.Close ();
-		sw.Close ();
 	}
 
 	/// <summary>
@@ -410,7 +409,6 @@ public class Util
 		}
 
 		bw.Close ();
-		sw.Close ();
 
 		return true;
 	}//保存

@@ -9,7 +9,7 @@ public partial class Enter {
     public void tips(string msg)
     {
         __txt_tips.gameObject.SetActive(true);
-        __txt_tips.GetComponentsInChildren<Text>(true)[0].text = msg;
+        __txt_tips.FindChild("Text").GetComponent<Text>().text = msg;
         Invoke("fp", 2f);
     }
 }

@@ -8,7 +8,7 @@ public partial class UIDialog {
 	/// </summary>
 	public void tips( string txt, bool flag ){
 		__go_txt_tips.SetActive( true );
-		__go_txt_tips.GetComponentsInChildren<Text>(true)[0].text = txt;
+		__go_txt_tips.transform.FindChild("Text").GetComponent<Text>().text = txt;
 		if( flag ){
 			Invoke( "hideTxtTips", 2f );
 		}

@@ -91,7 +91,7 @@ namespace Server
                 ["vip"] = new JsonObject { ["level"] = 0, ["expire"] = 0, ["exp"] = 0 },
                 ["use_avatar"] = 0, ["happy"] = 100, ["happyCount"] = 100, ["workerCount"] = 2, ["buildCount"] = 5,
                 ["gold"] = 500, ["good"] = 0, ["orderCount"] = 0, ["bridge"] = new JsonObject { ["status"] = 0, ["etime"] = 0 },
-                ["obstruct"] = new JsonArray(), ["firstLogin"] = 0, ["roleStyle"] = 100, ["step"] = 0, ["lastTime"] = t,
+                ["obstruct"] = Plots(), ["firstLogin"] = 0, ["roleStyle"] = 100, ["step"] = 0, ["lastTime"] = t,
                 ["lotteryLuck"] = new JsonObject()
             }.ToJsonString(Opts);
             JsonObject build = new JsonObject { ["1"] = "6001|1|" + t + "|15|8|1|" + t + "|0|[]|" + t };
@@ -107,6 +107,15 @@ namespace Server
             if (boat > 0) p.Boats[1] = new BoatRec { BoatId = boat, Display = 1 };
             for (int i = 1; i <= 5; i++) p.Berths[i.ToString()] = new Berth();
             return p;
+        }
+
+        /// <summary>The waste plots: areas a, c, b, d, five each; the first of each area can be cleared.</summary>
+        static JsonArray Plots()
+        {
+            JsonArray plots = new JsonArray();
+            foreach (string area in new[] { "a", "c", "b", "d" })
+                for (int pos = 1; pos <= 5; pos++) plots.Add(area + "|" + pos + "|" + (pos == 1 ? 1 : 0) + "|0");
+            return plots;
         }
 
         JsonNode Register(string passport, string password)

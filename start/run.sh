@@ -1,0 +1,21 @@
+#!/usr/bin/env bash
+# Starts the game: the server stand-in in the background, then the start (first scene "Check", or the
+# scene named as the first argument, e.g. `start/run.sh Test`). Commands are read from standard input.
+set -euo pipefail
+cd "$(dirname "$0")/.."
+# The game names game-server.example and assets.example: point them at this machine.
+if ! grep -q 'game-server.example' /etc/hosts; then
+    echo '127.0.0.1 game-server.example assets.example' >> /etc/hosts
+fi
+OUT="${START_BUILD:-/tmp/build-start-run}"
+dotnet build start/Start.csproj --artifacts-path "$OUT" -v q -nologo >&2
+dotnet build stubs/Server/Server.csproj --artifacts-path "$OUT" -v q -nologo >&2
+mkdir -p data/server data/player
+dotnet "$OUT/bin/Server/debug/Server.dll" --port 8988 --data data/server --res res >&2 &
+SERVER=$!
+trap 'kill $SERVER 2>/dev/null || true' EXIT
+for _ in $(seq 100); do
+    (echo >/dev/tcp/127.0.0.1/8988) 2>/dev/null && break
+    sleep 0.1
+done
+GAME_DATA_PATH=data/player dotnet "$OUT/bin/Start/debug/Start.dll" "$@"

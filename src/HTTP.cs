@@ -90,8 +90,9 @@ public class HTTP : BaseMonoBehaviour<HTTP> {
         // Each check waits 20 s and then up to 5000 ms for the connect. It repeats by starting a
         // new coroutine.
         yield return new WaitForSeconds(20);
-        result = socket.BeginConnect(ipe, new AsyncCallback(connectCallback), socket);
-        bool success = result.AsyncWaitHandle.WaitOne(5000, true);
+        socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+        IAsyncResult pending = result = socket.BeginConnect(ipe, new AsyncCallback(connectCallback), socket);
+        bool success = pending.AsyncWaitHandle.WaitOne(5000, true);
         if (!success)
         {
             connect = false;
@@ -106,10 +107,15 @@ public class HTTP : BaseMonoBehaviour<HTTP> {
 
 	void connectCallback(IAsyncResult asyncConnect)
 	{
-		connect = true;
-		// Disconnect(true) lets the same socket be connected again on the next ping.
-		socket.EndConnect(result);
-		socket.Disconnect (true);
+		Socket s = (Socket)asyncConnect.AsyncState;
+		try {
+			s.EndConnect(asyncConnect);
+			connect = true;
+		} catch (SocketException) {
+			connect = false;
+		}
+		// Each ping connects a new socket, so this one is closed.
+		s.Close();
 		result = null;
 	}
 }

@@ -130,26 +130,26 @@ namespace GameStart {
             return c?.GetType().GetField(spec.Substring(dot + 1))?.GetValue(c);
         }
 
-        /// <summary>"Class.field", "name", "name#n" (the n-th active one, from 1) or "Class#name".</summary>
+        /// <summary>"Class.field", "name", "name#n" (the n-th active one, from 1) or "Class#name"; an inactive
+        /// object only when no active one matches.</summary>
         public static GameObject Resolve(string spec) {
             object v = FieldValue(spec);
             if (v is GameObject g) return g;
             if (v is Component comp) return comp.gameObject;
             string name = spec;
             int n = 1;
+            Type cls = null;
             int hash = spec.LastIndexOf('#');
             if (hash > 0) {
-                string left = spec.Substring(0, hash), right = spec.Substring(hash + 1);
-                Type t = null;
-                try { t = Scenes.T(left); } catch (ArgumentException) { }
-                if (t != null && typeof(Component).IsAssignableFrom(t)) {
-                    GameObject byClass = AllObjects().FirstOrDefault(o => o.name == right && o.activeInHierarchy && o.GetComponent(t) != null);
-                    if (byClass != null) return byClass;
-                }
-                if (int.TryParse(right, out n)) name = left;
-                else n = 1;
+                name = spec.Substring(0, hash);
+                string right = spec.Substring(hash + 1);
+                try { cls = Scenes.T(name); } catch (ArgumentException) { }
+                if (cls == null || !typeof(Component).IsAssignableFrom(cls)) {
+                    cls = null;
+                    if (!int.TryParse(right, out n)) { name = spec; n = 1; }
+                } else name = right;
             }
-            GameObject[] named = AllObjects().Where(o => o.name == name).ToArray();
+            GameObject[] named = AllObjects().Where(o => o.name == name && (cls == null || o.GetComponent(cls) != null)).ToArray();
             GameObject[] active = named.Where(o => o.activeInHierarchy).ToArray();
             return n <= active.Length ? active[n - 1] : named.FirstOrDefault();
         }

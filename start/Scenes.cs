@@ -23,8 +23,6 @@ namespace GameStart {
             return t;
         }
 
-        public static Component Get(GameObject go, Type t) => go.GetComponent(t);
-
         /// <summary>Adds a component and wires what the scene would give it.</summary>
         public static Component Add(GameObject go, Type t) {
             Component c = go.AddComponent(t);
@@ -33,8 +31,12 @@ namespace GameStart {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Public | BindingFlags.Instance))
                     if (!f.Name.StartsWith("__") && typeof(Component).IsAssignableFrom(f.FieldType) && f.GetValue(c) == null
                         && f.FieldType.Assembly == typeof(GameObject).Assembly && f.FieldType != typeof(Transform))
-                        f.SetValue(c, Get(go, f.FieldType));
+                        f.SetValue(c, go.GetComponent(f.FieldType));
             if (wire.TryGetValue(t, out Action<Component> a)) a(c);
+            // Scroll views span the screen, so the lists' visibility culling shows what a player would see.
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Public | BindingFlags.Instance))
+                if (f.Name.Contains("scroll") && f.FieldType == typeof(GameObject) && f.GetValue(c) == null)
+                    Field(c, f.Name).GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width, Screen.height);
             return c;
         }
 
@@ -68,7 +70,7 @@ namespace GameStart {
 
         static object Value(GameObject go, Type ft) =>
             ft == typeof(Transform) ? go.transform : ft == typeof(RectTransform) ? go.GetComponent<RectTransform>()
-            : typeof(Component).IsAssignableFrom(ft) ? Get(go, ft) ?? Add(go, ft) : go;
+            : typeof(Component).IsAssignableFrom(ft) ? go.GetComponent(ft) ?? Add(go, ft) : go;
 
         /// <summary>An object for the field, named after it, under the component, carrying the field's type.</summary>
         public static GameObject Field(Component c, string field, string spec = null, bool active = true) {
@@ -233,7 +235,7 @@ namespace GameStart {
         }
 
         public static void Register() {
-            EngineHost.RegisterScene("Check", () => { Add(Go("HTTP", null), typeof(HTTP)); Add(Go("Check", null), typeof(Check)); });
+            EngineHost.RegisterScene("Check", () => { Http(); Add(Go("Check", null), typeof(Check)); });
             EngineHost.RegisterScene("Login", () => {
                 Http();
                 Add(Go("SDK", null), typeof(SDK));

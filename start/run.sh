@@ -8,8 +8,10 @@ if ! grep -q 'game-server.example' /etc/hosts; then
     echo '127.0.0.1 game-server.example assets.example' >> /etc/hosts
 fi
 OUT="${START_BUILD:-/tmp/build-start-run}"
-dotnet build start/Start.csproj --artifacts-path "$OUT" -v q -nologo >&2
-dotnet build stubs/Server/Server.csproj --artifacts-path "$OUT" -v q -nologo >&2
+mkdir -p "$OUT"
+for p in start/Start.csproj stubs/Server/Server.csproj; do
+    dotnet build "$p" --artifacts-path "$OUT" -v q -nologo > "$OUT.log" 2>&1 || { cat "$OUT.log" >&2; exit 1; }
+done
 mkdir -p data/server data/player
 dotnet "$OUT/bin/Server/debug/Server.dll" --port 8988 --data data/server --res res >&2 &
 SERVER=$!

@@ -1,0 +1,74 @@
+// The game as a player runs it, for the tests: the server stand-in on loopback (port 8988, as the game's
+// Const.NET names it), the start's scenes and typed commands, one data folder for the whole run.
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Runtime.CompilerServices;
+using System.Text;
+using System.Threading;
+using GameStart;
+using Server;
+using UnityEngine;
+using Xunit;
+
+public static class Play
+{
+    public static readonly string Res = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(Here()), "..", "res"));
+    public static readonly string Root = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+    /// <summary>What the game logged and showed since the last Mark().</summary>
+    public static readonly StringBuilder Log = new StringBuilder();
+    static GameServer server;
+
+    static string Here([CallerFilePath] string path = "") { return path; }
+
+    static Play()
+    {
+        // Application.persistentDataPath is read once, so every test shares this folder.
+        Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Root, "player"));
+    }
+
+    /// <summary>The server stand-in and the scenes, once a run.</summary>
+    public static void Start()
+    {
+        if (server != null) return;
+        server = GameServer.Start(8988, Path.Combine(Root, "server"), Res);
+        Host.RegisterScenes();
+        Host.Output = s => { lock (Log) Log.AppendLine(s); };
+    }
+
+    public static string Do(string command) { return Host.Execute(command); }
+
+    public static void Mark() { lock (Log) Log.Clear(); }
+
+    public static bool Logged(string text) { lock (Log) return Log.ToString().Contains(text); }
+
+    /// <summary>Runs frames in real time until the condition holds or the seconds pass.</summary>
+    public static bool Until(Func<bool> condition, float seconds = 20)
+    {
+        Stopwatch w = Stopwatch.StartNew();
+        while (w.Elapsed.TotalSeconds < seconds)
+        {
+            if (condition()) return true;
+            EngineHost.Step();
+            Thread.Sleep(10);
+        }
+        return condition();
+    }
+
+    public static T Live<T>() where T : Component { return (T)Host.Live(typeof(T).FullName); }
+
+    /// <summary>A new player on the own farm: Check, Login, quick start (a new account), Loading, NMain
+    /// with the opening over. Unless `guide`, the tutorial is marked done so every dialog opens.</summary>
+    public static UserData NewPlayer(bool guide = false)
+    {
+        Start();
+        Util.delCookie();
+        Host.Boot("Check");
+        Assert.True(Until(() => Enter.instance != null && Enter.instance.__btn_quick.gameObject.activeInHierarchy), "Login never showed");
+        Do("tap Enter.__btn_quick");
+        Assert.True(Until(() => EngineHost.SceneName == "NMain" && Build.instance != null && Build.instance.overEnter, 40), "NMain never opened");
+        if (!guide) UserData.instance.step = 1059;
+        Mark();
+        return UserData.instance;
+    }
+}

@@ -42,7 +42,7 @@ namespace GameStart {
 
         public static GameObject Go(string name, Transform parent, string spec = null) {
             GameObject go = new GameObject(name);
-            if (parent != null) go.transform.SetParent(parent);
+            if (parent != null) go.transform.SetParent(parent, false); // local values, as a scene file keeps them
             return Kids(go, spec);
         }
 
@@ -185,8 +185,8 @@ namespace GameStart {
             },
             [typeof(MasterStore)] = c => {
                 Set(c, "__ms_order_list", Make(typeof(MasterStoreList), "__ms_order_list", c.transform, false));
-                Arr(c, "__have_item", 4, ":Button");
-                Arr(c, "__sell_item", 4, "num:Text complete:Image basket:Image basketVal:Text");
+                Arr(c, "__have_item", 4, ":Button icon:Image num:Text question");
+                Arr(c, "__sell_item", 4, "icon:Image num:Text complete:Image basket:Image basketVal:Text");
                 Arr(c, "__go_star", 3);
             },
             [typeof(MasterStoreList)] = c => Prefab(c, "__go_item", ":MasterStoreItem"),

@@ -55,7 +55,26 @@ public static class Play
         return condition();
     }
 
+    /// <summary>A map touch on the point (x, y) of the grid (cell x spans x to x + 1), once a closing dialog
+    /// has let go of the map.</summary>
+    public static void TouchCell(float x, float y)
+    {
+        Until(() => !UIDialog.DIALOG_IS_OPEN, 2);
+        GameObject finger = new GameObject("finger");
+        finger.transform.SetParent(Build.instance.__go_map.transform);
+        finger.transform.localPosition = Util.GridPoint(x, y, 1, 1);
+        Vector3 p = Host.ScreenPoint(finger);
+        UnityEngine.Object.Destroy(finger);
+        Do(FormattableString.Invariant($"touch {p.x} {p.y}"));
+    }
+
     public static T Live<T>() where T : Component { return (T)Host.Live(typeof(T).FullName); }
+
+    /// <summary>Frames until Login's menu shows.</summary>
+    public static bool AtLogin() { return Until(() => Enter.instance != null && Enter.instance.__btn_quick.gameObject.activeInHierarchy); }
+
+    /// <summary>Frames until NMain is loaded and its opening is over.</summary>
+    public static bool AtFarm() { return Until(() => EngineHost.SceneName == "NMain" && Build.instance != null && Build.instance.overEnter, 40); }
 
     /// <summary>A new player on the own farm: Check, Login, quick start (a new account), Loading, NMain
     /// with the opening over. Unless `guide`, the tutorial is marked done so every dialog opens.</summary>
@@ -64,9 +83,9 @@ public static class Play
         Start();
         Util.delCookie();
         Host.Boot("Check");
-        Assert.True(Until(() => Enter.instance != null && Enter.instance.__btn_quick.gameObject.activeInHierarchy), "Login never showed");
+        Assert.True(AtLogin(), "Login never showed");
         Do("tap Enter.__btn_quick");
-        Assert.True(Until(() => EngineHost.SceneName == "NMain" && Build.instance != null && Build.instance.overEnter, 40), "NMain never opened");
+        Assert.True(AtFarm(), "NMain never opened");
         if (!guide) UserData.instance.step = 1059;
         Mark();
         return UserData.instance;

@@ -99,11 +99,7 @@ namespace Server
             string text;
             lock (state)
             {
-                if (path == "/callback/pay_mobile.php")
-                {
-                    text = Pay(form);
-                }
-                else if (form.TryGetValue("op", out string op) && int.TryParse(op, out int code))
+                if (form.TryGetValue("op", out string op) && int.TryParse(op, out int code))
                 {
                     int.TryParse(req.Headers["UUID"], out int uid);
                     text = Reply(Handle(code, uid, form));

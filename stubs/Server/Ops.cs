@@ -249,34 +249,13 @@ namespace Server
             return new JsonObject { ["code"] = 1 };
         }
 
-        // ---- diamonds, VIP and pay ----
+        // ---- diamonds ----
 
         JsonNode Spend(Player me, int num)
         {
             if (num < 0 || me.Diamond < num) return new JsonObject { ["code"] = 0 };
             me.Diamond -= num;
             return new JsonObject { ["code"] = 1, ["diamond"] = me.Diamond };
-        }
-
-        /// <summary>
-        /// The pay platform's notice (Const.NET.PAY_CALLBACK): fields uid and money (the PayVo money).
-        /// Credits that row's diamonds (doubled on the first buy of a firstDouble row) and the VIP exp.
-        /// </summary>
-        string Pay(Dictionary<string, string> form)
-        {
-            int.TryParse(form.TryGetValue("uid", out string u) ? u : "", out int uid);
-            int.TryParse(form.TryGetValue("money", out string m) ? m : "", out int money);
-            JsonObject row = Table("pay").Values.FirstOrDefault(x => Int(x["money"]) == money);
-            if (!state.Players.TryGetValue(uid, out Player p) || row == null) return "fail";
-            int id = Int(row["id"]);
-            p.Diamond += Int(row["getPrice"]) + Int(row["giveNum"]) + (Int(row["firstDouble"]) > 0 && !p.Paid.Contains(id) ? Int(row["getPrice"]) : 0);
-            p.Paid.Add(id);
-            p.VipExp += money;
-            foreach (JsonObject vip in Table("vip").Values)
-            {
-                if (p.VipExp >= Int(vip["money"]) && Int(vip["id"]) > p.VipLevel) p.VipLevel = Int(vip["id"]);
-            }
-            return "success";
         }
 
         /// <summary>

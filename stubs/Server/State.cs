@@ -21,7 +21,6 @@ namespace Server
         public Dictionary<string, string> Blocks = new Dictionary<string, string>();
         public int Diamond;
         public int VipLevel, VipExpire, VipExp;
-        public List<int> Paid = new List<int>();
         public List<int> Friends = new List<int>();
         public int FriendExtend;
         public SortedDictionary<int, BoatRec> Boats = new SortedDictionary<int, BoatRec>();

@@ -23,7 +23,6 @@ public class HTTP : BaseMonoBehaviour<HTTP> {
         // Keeps this object across scene loads so the ping coroutine keeps running.
         DontDestroyOnLoad(gameObject);
 
-		socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
 		ip = Array.Find(Dns.GetHostAddresses(Const.NET.APP_IP), a => a.AddressFamily == AddressFamily.InterNetwork);
 		ipe = new IPEndPoint(ip, int.Parse("8988"));
         StartCoroutine(ping());

@@ -247,28 +247,27 @@ namespace DG.Tweening {
                 f => target.position = DOTween.Lerp(from, endValue, f));
         }
 
-        public static Tweener DOMoveX(this Transform target, float endValue, float duration, bool snapping = false) {
+        // One axis of a position: get reads it, set writes it back.
+        static Tweener Axis(Transform target, float endValue, float duration, Func<float> get, Action<float> set) {
             float from = 0;
-            return DOTween.Make(target, duration, () => { from = target.position.x; return Math.Abs(endValue - from); },
-                f => { Vector3 p = target.position; p.x = from + (endValue - from) * f; target.position = p; });
+            return DOTween.Make(target, duration, () => { from = get(); return Math.Abs(endValue - from); },
+                f => set(from + (endValue - from) * f));
+        }
+
+        public static Tweener DOMoveX(this Transform target, float endValue, float duration, bool snapping = false) {
+            return Axis(target, endValue, duration, () => target.position.x, v => { Vector3 p = target.position; p.x = v; target.position = p; });
         }
 
         public static Tweener DOMoveY(this Transform target, float endValue, float duration, bool snapping = false) {
-            float from = 0;
-            return DOTween.Make(target, duration, () => { from = target.position.y; return Math.Abs(endValue - from); },
-                f => { Vector3 p = target.position; p.y = from + (endValue - from) * f; target.position = p; });
+            return Axis(target, endValue, duration, () => target.position.y, v => { Vector3 p = target.position; p.y = v; target.position = p; });
         }
 
         public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration, bool snapping = false) {
-            float from = 0;
-            return DOTween.Make(target, duration, () => { from = target.localPosition.x; return Math.Abs(endValue - from); },
-                f => { Vector3 p = target.localPosition; p.x = from + (endValue - from) * f; target.localPosition = p; });
+            return Axis(target, endValue, duration, () => target.localPosition.x, v => { Vector3 p = target.localPosition; p.x = v; target.localPosition = p; });
         }
 
         public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration, bool snapping = false) {
-            float from = 0;
-            return DOTween.Make(target, duration, () => { from = target.localPosition.y; return Math.Abs(endValue - from); },
-                f => { Vector3 p = target.localPosition; p.y = from + (endValue - from) * f; target.localPosition = p; });
+            return Axis(target, endValue, duration, () => target.localPosition.y, v => { Vector3 p = target.localPosition; p.y = v; target.localPosition = p; });
         }
 
         public static Tweener DOAnchorPos(this RectTransform target, Vector2 endValue, float duration, bool snapping = false) {

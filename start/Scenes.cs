@@ -157,6 +157,7 @@ namespace GameStart {
             [typeof(Factory)] = c => {
                 for (int i = 1; i <= 8; i++) Field(c, "__go_listItem" + i, ":Button Icon:Image Mask Mask/Level:Text");
                 for (int i = 1; i <= 3; i++) Field(c, "__go_listItemB" + i, ":Button Icon:Image Mask Mask/Level:Text");
+                for (int i = 1; i <= 4; i++) Field(c, "__go_detailItem" + i, "Icon:Image Num:Text");
                 for (int i = 1; i <= 9; i++) Field(c, "__go_rankItem" + i, "Icon:Image");
                 Field(c, "__btn_addRank", "PriceVal:Text");
             },

@@ -28,13 +28,17 @@ public class WorkJobTests
     {
         UserData u = Play.NewPlayer();
         BuildDataVo bakery = Bakery(u);
+        u.level = 8;
+        u.ITEM[1002] = 4;
         int busy = u.worker;
         Touch(bakery);
         Assert.True(Factory.instance.isShow, Play.Log.ToString());
-        Play.Do("tap 2001");
+        Play.Do("tap 2002"); // corn bread: a wheat and two corn
+        Assert.Equal("4/2", Play.Live<Factory>().__go_detailItem2.transform.FindChild("Num").GetComponent<UnityEngine.UI.Text>().text);
         Play.Do("tap Factory.__btn_dowork");
-        Assert.Equal(new[] { 2001 }, bakery.work);
-        Assert.Equal(2, u.itemNum(1001));
+        Assert.Equal(new[] { 2002 }, bakery.work);
+        Assert.Equal(3, u.itemNum(1001));
+        Assert.Equal(2, u.itemNum(1002));
         Assert.Equal(busy + 1, u.worker);
         int diamond = u.diamond;
         Assert.Equal("2", Play.Live<Factory>().__btn_addRank.transform.FindChild("PriceVal").GetComponent<UnityEngine.UI.Text>().text);
@@ -42,10 +46,12 @@ public class WorkJobTests
         Play.Do("tap AddRank.__btn_submit");
         Assert.True(Play.Until(() => bakery.args1 == 2, 5), Play.Log.ToString());
         Assert.Equal(diamond - 2, u.diamond);
-        Play.Do("tap 2001");
+        Play.Do("tap 2003"); // a cookie needs an egg, which the player lacks
         Play.Do("tap Factory.__btn_dowork");
-        Assert.Equal(new[] { 2001, 2001 }, bakery.work);
-        Assert.Equal(0, u.itemNum(1001));
+        Assert.True(Unenough.instance.gameObject.activeInHierarchy);
+        Assert.StartsWith("鸡蛋", Unenough.instance.__go_items[0].transform.FindChild("ItemName").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Equal(new[] { 2002 }, bakery.work);
+        Assert.Equal(3, u.itemNum(1001));
     }
 
     [Fact]

@@ -33,12 +33,22 @@ public static class Play
         if (server != null) return;
         server = GameServer.Start(8988, Path.Combine(Root, "server"), Res);
         Host.RegisterScenes();
-        Host.Output = s => { lock (Log) Log.AppendLine(s); };
+        Host.Output = s => { lock (Log) { Log.AppendLine(s); if (s.StartsWith("[") && s.Contains("Exception")) Failure ??= s; } };
     }
 
-    public static string Do(string command) { return Host.Execute(command); }
+    /// <summary>The first exception the game logged since the last Mark(): a job that logs one fails.</summary>
+    static string Failure;
 
-    public static void Mark() { lock (Log) Log.Clear(); }
+    static void Check() { Assert.True(Failure == null, Failure); }
+
+    public static string Do(string command)
+    {
+        string printed = Host.Execute(command);
+        Check();
+        return printed;
+    }
+
+    public static void Mark() { lock (Log) { Log.Clear(); Failure = null; } }
 
     public static bool Logged(string text) { lock (Log) return Log.ToString().Contains(text); }
 
@@ -48,10 +58,12 @@ public static class Play
         Stopwatch w = Stopwatch.StartNew();
         while (w.Elapsed.TotalSeconds < seconds)
         {
+            Check();
             if (condition()) return true;
             EngineHost.Step();
             Thread.Sleep(10);
         }
+        Check();
         return condition();
     }
 
@@ -81,6 +93,7 @@ public static class Play
     public static UserData NewPlayer(bool guide = false)
     {
         Start();
+        Mark();
         Util.delCookie();
         Host.Boot("Check");
         Assert.True(AtLogin(), "Login never showed");

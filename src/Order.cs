@@ -217,9 +217,8 @@ public class Order : MonoBehaviour {
 				or.gold = gold;
 				or.stime = Util.dt2time();
 				or.delay = delay;
-				// Set before Add, so atIndex is one below the slot the order actually takes in
-				// ORDER.
-				or.atIndex = UserData.instance.ORDER.Count-1;
+				// Set before Add: the slot the order takes in ORDER.
+				or.atIndex = UserData.instance.ORDER.Count;
 
 				GameObject go = Instantiate(__go_spine) as GameObject;
 				go.SetActive(true);

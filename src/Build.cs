@@ -329,7 +329,7 @@ public class Build : MonoBehaviour
 
 				Util.TADAY = Util.RealTime.Year + "-" + Util.RealTime.Month + "-" + Util.RealTime.Day;
 
-				if(UserData.instance != null) {
+				if(UserData.instance.obstruct != null) {
 					bool flag1 = false;
 					for(int i = 0; i < UserData.instance.obstruct.Count; i++) {
 						// Each obstruct entry is pipe-separated; fields 2, 3 and 4 are read as

@@ -180,13 +180,17 @@ public class Loading : MonoBehaviour
                     init_berth(ps.msg);
                 }
             }
-            // When viewing another player, tasks are reloaded from the local task.dy so the
-            // player's own tasks replace the visited player's.
+            // The own farm records its tasks in the local task.dy; when viewing another player they
+            // are reloaded from it so the player's own tasks replace the visited player's.
             if (Const.Session.userId != Const.Session.viewId)
             {
                 //如果登录的时候记录到了任务，这里做特殊处理
                 string task = Util.load(Util.DATA_PATH + "/task.dy");
                 init_task(JsonMapper.ToObject(task));
+            }
+            else
+            {
+                Recv.content(UserData.M_TASK);
             }
             StartCoroutine(show());
         });

@@ -163,17 +163,34 @@ public class SocialJobTests
     }
 
     [Fact]
-    public void A21_VisitAFriendsFarmAndGoBack()
+    public void A21_VisitAFriendFromTheStripStraightAfterTheFarmOpensAndGoBack()
     {
         int host = NewFarm();
         int me = NewFarm();
-        Visit(host);
+        Play.Do("tap UIMain.__btn_friend");
+        Play.Do("type dialog.Friend.__txt_keyword " + host);
+        Play.Do("tap dialog.Friend.__btn_search");
+        Assert.True(Play.Until(() => Shown(UserDetail.instance), 5), "no profile card");
+        Play.Do("tap UserDetail.__btn_invite");
+        // The game starts again on a device that has cached no tasks: the friend is in the HUD's strip.
+        System.IO.File.Delete(Util.DATA_PATH + "/task.dy");
+        Host.Boot("Check");
+        Assert.True(Play.AtLogin());
+        Play.Do("tap Enter.__btn_quick");
+        Assert.True(Play.AtFarm());
+        int[] tasks = UserData.instance.TASK.Keys.ToArray();
+        Play.Do("tap UIFriendItem#" + host);
+        Assert.True(Play.Until(() => Loaded(host), 30), "the friend's farm never opened");
         Assert.Equal(me, Const.Session.userId);
+        Assert.Equal(UserData.instance.gold.ToString(), UIStatus.instance.__txt_gold.text);
+        Assert.Equal("0", UIMain.instance.__txt_good.text);
+        Assert.Equal(tasks, UserData.instance.TASK.Keys.ToArray());
         Assert.True(UIMain.instance.__go_right_up_friend.activeSelf);
         Assert.False(UIMain.instance.__go_right_up_self.activeSelf);
         Play.Do("tap UIMain.__btn_goback");
         Assert.True(Play.Until(() => Loaded(me), 30), "never came back home");
         Assert.True(UIMain.instance.__go_right_up_self.activeSelf);
+        Assert.Equal(tasks, UserData.instance.TASK.Keys.ToArray());
     }
 
     [Fact]

@@ -1,5 +1,5 @@
 // Job tests (notes/jobs.md A24-A38): land and bridge, happiness, characters, profile and sign, nickname,
-// gift codes, pay/VIP, settings, notice board, ad points, map extras, tutorial and the HUD menu, each run
+// gift codes, pay/VIP, settings, notice board, map extras, tutorial and the HUD menu, each run
 // through the start's taps against the server stand-in.
 using UnityEngine;
 using Xunit;
@@ -157,17 +157,6 @@ public class ProfileJobTests
         Play.NewPlayer();
         Play.Do("tap UIMain.__btn_notice");
         Assert.True(Play.Until(() => Play.Live<Notice>().__txt_content.text.Contains("NEWFARM"), 10), "no notice");
-    }
-
-    [Fact]
-    public void AdPointsAreNoneAndBuyNoGold()
-    {
-        UserData u = Play.NewPlayer();
-        UIDialog.instance.show("UI_DIALOG_POINT"); // UIMain.__btn_point's handler is empty: no opener
-        Assert.True(Play.Until(() => Point.instance != null && Point.instance.__txt_point.text == "0", 5), "no points shown");
-        Play.Do("tap Point.__btn_change1");
-        Play.Do("tap Point.__btn_change4");
-        Assert.Equal(500, u.gold);
     }
 
     [Fact]

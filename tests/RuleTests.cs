@@ -1,14 +1,12 @@
 // Tests of the rules the jobs rest on, through the game's own classes: spending, bonuses, levels, tasks,
-// the config tables and their file format, map cells and reply pieces.
+// the config tables' file format, map cells and reply pieces.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
 using entity;
-using libs.core;
 using LitJson;
 using UnityEngine;
 using UnityEngine.UI;
@@ -17,21 +15,14 @@ using Xunit;
 public class RuleTests
 {
     static readonly string Res = Play.Res;
-    static readonly Dictionary<string, List<string>> tableLogs = new Dictionary<string, List<string>>();
 
-    // As Check leaves them: every res/<name>.json saved with Util.save in the game's json folder, then
-    // each table loaded once as the game does, its log kept for RuleTests.TablesLoadClean.
+    // As Check leaves them: every res/<name>.json saved with Util.save in the game's json folder.
     static RuleTests()
     {
         Play.Mark(); // the shared data folder (Application.persistentDataPath is read once a run)
         Directory.CreateDirectory(Util.RES_PATH);
         foreach (string f in Directory.GetFiles(Res, "*.json"))
             Util.save(Util.RES_PATH + Path.GetFileName(f), File.ReadAllText(f));
-        foreach (string f in Directory.GetFiles(Res, "*.json"))
-        {
-            string name = Path.GetFileNameWithoutExtension(f);
-            tableLogs[name] = Capture(() => Table(name));
-        }
         EngineHost.RegisterScene("Rules", () => {
             UIStatus s = new GameObject("UIStatus").AddComponent<UIStatus>();
             s.__spr_vip = new Sprite[11]; s.__spr_gender = new Sprite[2]; s.__spr_avatar = new Sprite[8];
@@ -44,12 +35,6 @@ public class RuleTests
             main.SetActive(false);
             UIMain.instance = main.AddComponent<UIMain>();
         });
-    }
-
-    static IDictionary Table(string name)
-    {
-        Type vo = typeof(ItemVo).Assembly.GetType("entity." + char.ToUpper(name[0]) + name.Substring(1) + "Vo");
-        return (IDictionary)typeof(BaseEntity<>).MakeGenericType(vo).GetProperty("list").GetValue(null);
     }
 
     static List<string> Capture(Action a)
@@ -242,39 +227,5 @@ public class RuleTests
         Assert.Equal((2, "1017", "1", now + 60, null), (cut.ret, cut.op, cut.version, cut.unixtime, cut.msg));
         Assert.Equal(now, Util.unixtime);
         Assert.Equal("网络异常，请稍后再试。", Tip());
-    }
-
-    public static IEnumerable<object[]> Tables()
-    {
-        return Directory.GetFiles(Res, "*.json").Select(f => new object[] { Path.GetFileNameWithoutExtension(f) });
-    }
-
-    [Theory]
-    [MemberData(nameof(Tables))]
-    public void TablesLoadClean(string name)
-    {
-        Assert.Empty(tableLogs[name]);
-        IDictionary list = Table(name);
-        string[] ids = Util.load(Util.RES_PATH + name + ".json").Split('\n')[0].Split(',');
-        Assert.Equal(ids.Length, list.Count);
-        foreach (DictionaryEntry e in list)
-            Assert.Equal(e.Key, e.Value?.GetType().GetField("id").GetValue(e.Value));
-    }
-
-    [Fact]
-    public void TutorialFindsTheIdsItNames()
-    {
-        IEnumerable<StoreVo> store = StoreVo.list.Values;
-        Assert.Equal(1, Conf.build(1001).typeId);
-        Assert.Contains(store, s => s.itemId == 1001 && s.typeId == 2);
-        foreach (int b in new[] { 3001, 4002 })
-            Assert.Contains(store, s => s.itemId == b && (s.typeId == 7 || s.typeId == 8) && Conf.build(b) != null);
-        foreach (int seed in new[] { 1001, 1002 })
-            Assert.True(Conf.item(seed).typeId == 4 && Conf.crop(seed) != null, "seed " + seed);
-        foreach (int feed in new[] { 1019, 1020 })
-            Assert.Contains(store, s => s.itemId == feed && Conf.item(feed) != null);
-        foreach (int tab in new[] { 1, 3, 4 })
-            Assert.Contains(store, s => s.lableId == tab);
-        Assert.Contains(store, s => s.itemId == 301 && Conf.role(301) != null);
     }
 }

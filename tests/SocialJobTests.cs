@@ -106,7 +106,9 @@ public class SocialJobTests
         Assert.True(Play.Until(() => Shown(Reward.instance), 5), "no reward shown");
         Assert.True(Play.Until(() => Rows<SignItem>(SignReward.instance.__go_content).Any(r => r.__txt_day.text == today.__txt_day.text && r != today && r.__img_gived.gameObject.activeSelf), 5), "today is not marked claimed");
         Assert.DoesNotContain(Rows<SignItem>(SignReward.instance.__go_content), r => r.__btn_submit.gameObject.activeSelf);
-        if (row.type == 2) Assert.True(Play.Until(() => u.diamond == diamond + row.rewardId, 5), "the diamonds never came");
+        Transform slot = Reward.instance.__go_item[0].transform;
+        Assert.Equal(today.__txt_name.text + " " + today.__txt_nums.text, slot.FindChild("name").GetComponent<UnityEngine.UI.Text>().text + " x" + slot.FindChild("num").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.True(Play.Until(() => u.diamond == diamond + (row.type == 2 ? row.rewardId : 0), 5), "the diamonds never came");
     }
 
     [Fact]

@@ -12,10 +12,9 @@ public class HTTP : BaseMonoBehaviour<HTTP> {
 	private Socket socket;
 	private IPAddress ip;
     private IPEndPoint ipe;
-	private IAsyncResult result;
 
     /// <summary>
-    /// Static flag. The connect callback sets it true, and a ping timeout sets it false.
+    /// Static flag: the connect callback sets it to whether the connect succeeded, a ping timeout to false.
     /// </summary>
     public static bool connect = false;
     void Start()
@@ -90,7 +89,7 @@ public class HTTP : BaseMonoBehaviour<HTTP> {
         // new coroutine.
         yield return new WaitForSeconds(20);
         socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-        IAsyncResult pending = result = socket.BeginConnect(ipe, new AsyncCallback(connectCallback), socket);
+        IAsyncResult pending = socket.BeginConnect(ipe, new AsyncCallback(connectCallback), socket);
         bool success = pending.AsyncWaitHandle.WaitOne(5000, true);
         if (!success)
         {
@@ -115,6 +114,5 @@ public class HTTP : BaseMonoBehaviour<HTTP> {
 		}
 		// Each ping connects a new socket, so this one is closed.
 		s.Close();
-		result = null;
 	}
 }

@@ -5,9 +5,9 @@ using UnityEngine.UI;
 namespace common
 {
     /// <summary>
-    /// Sprites by name from Resources; art that is missing gets a blank sprite of that name. size
-    /// fits the sprite's longer side to that many pixels. isBadWork checks text against the words
-    /// in Resources "BadWords" (one a line) and shows the tip itself.
+    /// Sprites by name from Resources; size fits the sprite's longer side to that many pixels.
+    /// isBadWork checks text against the words in Resources "BadWords" (one a line) and shows the
+    /// tip itself.
     /// </summary>
     public static class Atlas
     {
@@ -44,14 +44,7 @@ namespace common
 
         private static Sprite sprite(string name)
         {
-            Sprite sp = Resources.Load<Sprite>(name);
-            if (sp == null)
-            {
-                Texture2D tex = new Texture2D(2, 2, TextureFormat.RGB24, false);
-                sp = Sprite.Create(tex, new Rect(0, 0, 2, 2), new Vector2(0.5f, 0.5f));
-                sp.name = name;
-            }
-            return sp;
+            return Resources.Load<Sprite>(name);
         }
 
         /// <summary>

@@ -1,12 +1,10 @@
 // Stand-in for Unity's WWW and WWWForm, written from the callers in src/ (HTTP.cs, Check.cs, UploadFile.cs).
-// Requests really go over HTTP on a background task, so isDone turns true without the frame loop; they only
-// ever connect to this machine (loopback).
+// Requests really go over HTTP on a background task, so isDone turns true without the frame loop.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 
@@ -50,7 +48,7 @@ namespace UnityEngine {
     }
 
     public class WWW {
-        static readonly HttpClient client = new HttpClient(new SocketsHttpHandler { ConnectCallback = ConnectLocal });
+        static readonly HttpClient client = new HttpClient();
         volatile bool done;
         byte[] body = new byte[0];
         string err;
@@ -96,17 +94,6 @@ namespace UnityEngine {
                 }
                 done = true;
             });
-        }
-
-        /// <summary>Connects only to loopback addresses of the named host.</summary>
-        static async System.Threading.Tasks.ValueTask<Stream> ConnectLocal(SocketsHttpConnectionContext ctx, System.Threading.CancellationToken token) {
-            foreach (IPAddress ip in await Dns.GetHostAddressesAsync(ctx.DnsEndPoint.Host, token)) {
-                if (!IPAddress.IsLoopback(ip)) continue;
-                Socket s = new Socket(ip.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
-                try { await s.ConnectAsync(new IPEndPoint(ip, ctx.DnsEndPoint.Port), token); } catch { s.Dispose(); throw; }
-                return new NetworkStream(s, true);
-            }
-            throw new HttpRequestException("Cannot connect to destination host " + ctx.DnsEndPoint.Host + " (not this machine)");
         }
     }
 }

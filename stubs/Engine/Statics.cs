@@ -233,8 +233,7 @@ namespace UnityEngine {
     /// <summary>Keeps the settings; no sound is made.</summary>
     public class AudioSource : Behaviour {
         public AudioClip clip;
-        public bool loop, mute;
-        public float volume = 1;
+        public bool loop;
         public void Play() { }
         public void PlayOneShot(AudioClip clip) { }
         public void Stop() { }

@@ -113,8 +113,7 @@ namespace Server
                     status = 400;
                     return new byte[0];
                 }
-                File.WriteAllText(statePath + ".tmp", JsonSerializer.Serialize(state, Opts));
-                File.Move(statePath + ".tmp", statePath, true);
+                File.WriteAllText(statePath, JsonSerializer.Serialize(state, Opts));
             }
             return Encoding.UTF8.GetBytes(text);
         }

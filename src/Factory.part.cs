@@ -27,7 +27,7 @@ public partial class Factory {
 		Sound.instance.Play ("ButtonOn");
 		ItemVo vo = Conf.item (int.Parse (go.name));
 		if (UserData.instance.level < vo.unlock) {
-			UIDialog.instance.tips (string.Format ("需要达到{0}级解锁", vo.unlock), true);
+			UIDialog.instance.tips (string.Format (Lang.USER.UNLEVEL2, vo.unlock), true);
 			return;
 		}
 		selectItemId = vo.id;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.IO;
 
 /// <summary>
 /// Background music per scene and one-shot sound effects, clips from Resources "Sound/<name>" (a
@@ -38,9 +37,10 @@ public class Sound : MonoBehaviour
         bgm = gameObject.AddComponent<AudioSource>();
         bgm.loop = true;
         effect = gameObject.AddComponent<AudioSource>();
-        if (File.Exists(PATH))
+        string saved = Util.load(PATH);
+        if (saved != null)
         {
-            string[] flags = File.ReadAllText(PATH).Split(',');
+            string[] flags = saved.Split(',');
             music = flags[0] == "1";
             sound = flags[1] == "1";
         }
@@ -109,6 +109,6 @@ public class Sound : MonoBehaviour
 
     private void store()
     {
-        File.WriteAllText(PATH, (music ? "1" : "0") + "," + (sound ? "1" : "0"));
+        Util.save(PATH, (music ? "1" : "0") + "," + (sound ? "1" : "0"));
     }
 }

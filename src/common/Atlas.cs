@@ -55,7 +55,7 @@ namespace common
             if (badWords == null)
             {
                 TextAsset asset = Resources.Load<TextAsset>("BadWords");
-                badWords = asset == null ? new string[0] : asset.text.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+                badWords = asset == null ? new string[0] : Array.ConvertAll(asset.text.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries), w => w.Trim());
             }
             string lower = text.ToLower();
             for (int i = 0; i < badWords.Length; i++)

@@ -16,8 +16,7 @@ public partial class Setting {
 		} else if (args.Equals ("sound")) {
 			Sound.instance.setSound (!Sound.instance.sound);
 		} else if (args.Equals ("logout")) {
-			// The server keeps no login session, so there is nothing to tell it: the state is
-			// saved, the saved account forgotten, and the Login scene loaded.
+			// The state is saved, the saved account forgotten, and the Login scene loaded.
 			Recv.time_save ();
 			Util.delCookie ();
 			logoutCallback (null);

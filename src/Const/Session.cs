@@ -10,8 +10,8 @@ namespace Const {
     }
 
     /// <summary>
-    /// The channel this build is for. Channel "3" has the SDK dialogs (about, more games, exit);
-    /// this is the plain build without a platform SDK.
+    /// The channel this build is for, "1". Channel "3" has the SDK dialogs (about, more games, exit);
+    /// the others hide them.
     /// </summary>
     public static class GAME_PLATFORM {
         public const string ID = "1";

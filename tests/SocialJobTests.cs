@@ -193,6 +193,7 @@ public class SocialJobTests
         Assert.True(Play.Until(() => Loaded(Const.Session.userId), 30));
         Visit(host);
         Assert.True(UIMain.instance.__img_gooded.gameObject.activeSelf, "a second like is offered the same day");
+        Assert.Equal("1", UIMain.instance.__txt_good.text);
     }
 
     [Fact]

@@ -155,7 +155,8 @@ namespace Server
 
         /// <summary>
         /// A farm's whole state: the viewed player's blocks with the server's own diamonds, VIP, friends,
-        /// boats and berths. Loading one's own farm hands over the pending credits; a visit is logged.
+        /// boats and berths. Loading one's own farm hands over the pending credits; a visit is logged and
+        /// shows the pending likes too.
         /// </summary>
         List<KeyValuePair<int, JsonNode>> Load(Player me, int uid)
         {
@@ -171,6 +172,7 @@ namespace Server
             JsonObject info = Info(v);
             info["userId"] = v.Id;
             info["diamond"] = v.Diamond;
+            info["good"] = Int(info["good"]) + v.PendGood;
             info["vip"] = Vip(v);
             info["isGood"] = v != me && v.LikeDay == Today && v.LikedBy.Contains(me.Id) ? 1 : 0;
             return new List<KeyValuePair<int, JsonNode>>

@@ -141,6 +141,25 @@ public class WorkJobTests
         Assert.True(Play.Until(() => u.gold == gold + 20 + 70, 3), Play.Log.ToString()); // 20 for the task, 70 for level 2
         Assert.Equal(2, u.level);
         Assert.Equal(0, u.exp);
+        // Task 104 pays 2 diamonds: the server credits them from the next save, once, and the farm's next load shows them.
+        int diamond = u.diamond;
+        u.level = 4;
+        u.TASK_COMPLETE.AddRange(new[] { 102, 103 });
+        UIStatus.instance.update();
+        u.SetEvent(9, 1); // an order delivered
+        Play.Do("tap UIMain.__btn_task");
+        Play.Do("tap TaskItem.__btn_give");
+        Assert.Contains(104, u.TASK_COMPLETE);
+        Play.Do("tap Reward.__btn_close");
+        Recv.time_save(); // as HTTP's ping does every 20 s
+        Play.Do("wait 1");
+        Recv.time_save();
+        Play.Do("wait 1");
+        GameStart.Host.Boot("Check");
+        Assert.True(Play.AtLogin());
+        Play.Do("tap Enter.__btn_quick");
+        Assert.True(Play.AtFarm());
+        Assert.Equal((diamond + 2).ToString(), UIStatus.instance.__txt_diamond.text);
     }
 
     [Fact]

@@ -222,14 +222,20 @@ namespace Server
 
         /// <summary>
         /// Keeps each M_* field present that holds JSON; only a registered player's own state is saved.
+        /// A task that the task block shows claimed (status 3) where the kept one did not pays its diamonds.
         /// </summary>
         JsonNode Save(Player me, Dictionary<string, string> form)
         {
             if (!state.Players.ContainsKey(me.Id)) return "no account";
+            JsonNode was = Block(me, "M_TASK")["record"];
             foreach (string mode in new[] { "M_INFO", "M_ITEM", "M_TASK", "M_ROLE", "M_ORDER", "M_BUILD" })
             {
                 if (form.TryGetValue(mode, out string json) && Parse(json, null) != null) me.Blocks[mode] = json;
             }
+            if (Block(me, "M_TASK")["record"] is JsonObject record)
+                foreach (KeyValuePair<string, JsonNode> t in record)
+                    if (Int(t.Value?["status"]) == 3 && Int(was?[t.Key]?["status"]) != 3)
+                        me.Diamond += Int(Row("task", int.Parse(t.Key))?["diamond"]);
             return "succeed";
         }
 

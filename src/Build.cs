@@ -286,9 +286,10 @@ public class Build : MonoBehaviour
 	public int lastNY = 0;
 
 	private void Update(){
-			// Roughly once a second, timers for all buildings and any open panels are advanced;
-			// each panel is null-checked because it may not exist yet.
-			if(updateDelay > 1.0f) {
+			// Roughly once a second, while the farm's data is loaded (not in the frame after Util.Go),
+			// timers for all buildings and any open panels are advanced; each panel is null-checked
+			// because it may not exist yet.
+			if(updateDelay > 1.0f && UserData.instance.obstruct != null) {
 				updateDelay = 0.0f;
 				foreach(string key in UserData.instance.BUILD.Keys) {
 					UserData.instance.BUILD[key].update();
@@ -329,7 +330,7 @@ public class Build : MonoBehaviour
 
 				Util.TADAY = Util.RealTime.Year + "-" + Util.RealTime.Month + "-" + Util.RealTime.Day;
 
-				if(UserData.instance.obstruct != null) {
+				if(UserData.instance != null) {
 					bool flag1 = false;
 					for(int i = 0; i < UserData.instance.obstruct.Count; i++) {
 						// Each obstruct entry is pipe-separated; fields 2, 3 and 4 are read as

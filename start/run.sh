@@ -13,11 +13,13 @@ for p in start/Start.csproj stubs/Server/Server.csproj; do
     dotnet build "$p" --artifacts-path "$OUT" -v q -nologo > "$OUT.log" 2>&1 || { cat "$OUT.log" >&2; exit 1; }
 done
 mkdir -p data/server data/player
-dotnet "$OUT/bin/Server/debug/Server.dll" --port 8988 --data data/server --res res >&2 &
+: > "$OUT.server"
+dotnet "$OUT/bin/Server/debug/Server.dll" --port 8988 --data data/server --res res > >(tee "$OUT.server" >&2) &
 SERVER=$!
 trap 'kill $SERVER 2>/dev/null || true' EXIT
+# Ready once the server says it listens: a connection while its HttpListener starts kills it.
 for _ in $(seq 100); do
-    (echo >/dev/tcp/127.0.0.1/8988) 2>/dev/null && break
+    grep -q listening "$OUT.server" && break
     sleep 0.1
 done
 GAME_DATA_PATH=data/player dotnet "$OUT/bin/Start/debug/Start.dll" "$@"

@@ -1,10 +1,12 @@
 // Stands in for the Unity player's input and screen: boots a scene, runs frames, and turns typed commands
-// into taps, typing and map touches; prints the log and every text that changes on screen.
+// into taps, typing, map touches, holds, drags and pinches, and the Android host's messages; prints the log and
+// every text that changes on screen.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -19,7 +21,7 @@ namespace GameStart {
         static bool registered;
 
         public const string Usage = "commands: tap <Class>.<field> | tap <name>[#n] | tap <Class>#<name> | type <Class>.<field> <text> | "
-            + "touch X Y | touch <name> | wait <seconds> | scene | quit";
+            + "touch X Y|<name> [for <seconds>] [by DX DY] | pinch <pixels> | send <object> <method> <message> | wait <seconds> | scene | quit";
 
         static void Print(string s) {
             capture?.AppendLine(s);
@@ -75,13 +77,23 @@ namespace GameStart {
                     else { Print("not a text field: " + arg); return; }
                     EngineHost.Step();
                     return;
-                case "touch" when arg != null:
+                case "touch" when Regex.Match(line, @"^touch\s+(.+?)(?: for ([\d.]+))?(?: by (-?[\d.]+) (-?[\d.]+))?$") is { Success: true } m:
+                    string at = m.Groups[1].Value;
+                    string[] xy = at.Split(' ');
                     Vector3 p;
-                    if (w.Length > 2 && float.TryParse(w[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float x)
-                        && float.TryParse(w[2], NumberStyles.Float, CultureInfo.InvariantCulture, out float y)) p = new Vector3(x, y, 0);
-                    else if (Resolve(line.Substring(6).Trim()) is GameObject target) p = ScreenPoint(target);
-                    else { Print("no such object: " + line.Substring(6).Trim()); return; }
-                    Touch(p);
+                    if (xy.Length == 2 && float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out float x)
+                        && float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float y)) p = new Vector3(x, y, 0);
+                    else if (Resolve(at) is GameObject target) p = Shown(target);
+                    else { Print("no such object: " + at); return; }
+                    Touch(p, Number(m.Groups[2].Value), new Vector3(Number(m.Groups[3].Value), Number(m.Groups[4].Value), 0));
+                    return;
+                case "pinch" when float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out float spread):
+                    Pinch(spread);
+                    return;
+                case "send" when w.Length > 2:
+                    string[] call = w[2].Split(' ', 2);
+                    EngineHost.SendMessage(arg, call[0], call.Length > 1 ? call[1] : "");
+                    EngineHost.Step();
                     return;
                 case "wait" when arg != null && float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out float s):
                     EngineHost.Run(s);
@@ -172,25 +184,58 @@ namespace GameStart {
             }
         }
 
-        /// <summary>A map touch at a screen point: the full-screen UITouchArea is pressed for a few frames (a finger's tap) so
-        /// Build reads the point through Input.mousePosition, then it is released.</summary>
-        public static void Touch(Vector3 screen) {
+        static float Number(string s) => s.Length == 0 ? 0 : float.Parse(s, CultureInfo.InvariantCulture);
+
+        static void Frame() { EngineHost.Step(); Thread.Sleep(16); }
+
+        /// <summary>A finger on the map at a screen point: the full-screen UITouchArea is pressed for a few frames (a tap) and
+        /// `hold` seconds more, so Build reads the point through Input.mousePosition; the finger then slides by `slide` pixels
+        /// over ten frames, the drag cameras that the press enabled following it, and is released.</summary>
+        public static void Touch(Vector3 screen, float hold = 0, Vector3 slide = default) {
             EngineHost.MousePosition = screen;
             UITouchArea area = UITouchArea.instance;
             if (area == null) { Print("no map here"); return; }
             PointerEventData e = new PointerEventData { position = screen, pressEventCamera = Camera.main };
             Guard(() => area.OnPointerDown(e));
-            for (int i = 0; i < 3; i++) { EngineHost.Step(); Thread.Sleep(16); }
+            for (int i = 0; i < 3; i++) Frame();
+            EngineHost.Run(hold);
+            for (int i = 1; i <= 10 && slide != Vector3.zero; i++) {
+                EngineHost.MousePosition = e.position = screen + slide * i / 10;
+                foreach (UIDragCamera d in area.__ui_drag_camera) Guard(() => d.OnDrag(slide / 10));
+                Frame();
+            }
             Guard(() => area.OnPointerUp(e));
             EngineHost.Step();
         }
 
+        /// <summary>Two fingers 400 pixels apart across the middle of the screen (Input.touchCount 2) spread by `spread`
+        /// pixels (close when negative) over ten frames, then lift.</summary>
+        static void Pinch(float spread) {
+            Vector2 mid = new Vector2(Screen.width / 2f, Screen.height / 2f);
+            for (int i = 0; i <= 10; i++) {
+                Vector2 half = new Vector2((400 + spread * i / 10) / 2, 0), step = new Vector2(i == 0 ? 0 : spread / 20, 0);
+                EngineHost.Touches = new[] { new Touch { position = mid - half, deltaPosition = -step }, new Touch { position = mid + half, deltaPosition = step } };
+                Frame();
+            }
+            EngineHost.Touches = new Touch[0];
+        }
+
+        /// <summary>Where an object shows on screen: the middle of a building's cells (its pivot is the corner of its
+        /// first cell), else its pivot.</summary>
+        static Vector3 Shown(GameObject go) {
+            BuildDataVo b = Build.instance == null ? null : UserData.instance.BUILD.Values.FirstOrDefault(v => v.go == go);
+            return b == null ? ScreenPoint(go) : ScreenPoint(go.transform.parent.TransformPoint(Util.GridPoint(b.x + b.w / 2f, b.y + b.h / 2f, 1, 1)));
+        }
+
         /// <summary>Where an object shows on screen through the main camera (pixels).</summary>
-        public static Vector3 ScreenPoint(GameObject go) {
+        public static Vector3 ScreenPoint(GameObject go) { return ScreenPoint(go.transform.position); }
+
+        /// <summary>Where a world point shows on screen through the main camera (pixels).</summary>
+        public static Vector3 ScreenPoint(Vector3 world) {
             Camera cam = Camera.main;
             if (cam == null) return Vector3.zero;
             float unit = 2 * cam.orthographicSize / Screen.height;
-            Vector3 d = go.transform.position - cam.transform.position;
+            Vector3 d = world - cam.transform.position;
             return new Vector3(d.x / unit + Screen.width / 2f, d.y / unit + Screen.height / 2f, 0);
         }
 

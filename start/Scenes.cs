@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace GameStart {
     public static class Scenes {
@@ -116,6 +117,11 @@ namespace GameStart {
 
         static void Set(Component c, string field, object v) => c.GetType().GetField(field).SetValue(c, v);
 
+        /// <summary>Tabs Tab1..n under a toggle group object, their Toggles in its group.</summary>
+        static void Tabs(GameObject group, int n, string spec) {
+            for (int i = 1; i <= n; i++) Go("Tab" + i, group.transform, spec).GetComponent<Toggle>().group = group.GetComponent<ToggleGroup>();
+        }
+
         // What the scene's inspector gives each component beyond blank placeholders (notes/jobs.md B4-B6).
         static readonly Dictionary<Type, Action<Component>> wire = new Dictionary<Type, Action<Component>> {
             [typeof(Enter)] = c => Field(c, "__txt_tips", "Text:Text", false),
@@ -169,8 +175,7 @@ namespace GameStart {
             // The dialogs (UIDialog) and what they instantiate.
             [typeof(Shop)] = c => {
                 Prefab(c, "__go_item", ":ShopItem");
-                Field(c, "__tr_toggle_group");
-                for (int i = 1; i <= 5; i++) Go("Tab" + i, ((Shop)c).__tr_toggle_group, ":Toggle Icon:Image New");
+                Tabs(Field(c, "__tr_toggle_group", ":ToggleGroup"), 5, ":Toggle Icon:Image New");
                 Arr(c, "__img_cloud", 2);
             },
             [typeof(ShopItem)] = c => Field(c, "__go_unlock", "UnlockVal:Text"),
@@ -178,8 +183,7 @@ namespace GameStart {
                 Prefab(c, "__go_list_item", ":MarketListItem");
                 Prefab(c, "__go_item_item", ":StorageItem");
                 Arr(c, "__go_items", 5, ":MarketMyItem");
-                Field(c, "__tr_toggle_group");
-                for (int i = 1; i <= 2; i++) Go("Tab" + i, ((Market)c).__tr_toggle_group, ":Toggle Icon:Image");
+                Tabs(Field(c, "__tr_toggle_group", ":ToggleGroup"), 2, ":Toggle Icon:Image");
                 Arr(c, "__btn_menu", 5);
                 Arr(c, "__btn_time", 3, null, new[] { "3", "12", "24" });
             },

@@ -4,15 +4,14 @@ using System.IO;
 using System.Linq;
 using GameStart;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using entity;
 using Xunit;
 
 public class FarmJobTests
 {
-    // A map touch on the middle of a building's first cell.
-    static void Touch(BuildDataVo b) { Play.TouchCell(b.x + 0.5f, b.y + 0.5f); }
+    // A map touch where a building shows.
+    static void Touch(BuildDataVo b) { Play.Do("touch " + b.go.name); }
 
     static string EnterTip() { return Enter.instance.__txt_tips.gameObject.activeSelf ? Enter.instance.__txt_tips.FindChild("Text").GetComponent<Text>().text : null; }
 
@@ -58,6 +57,15 @@ public class FarmJobTests
         Play.Do("tap Login.__btn_submit");
         Assert.True(Play.AtFarm(), "account login never reached the farm");
         Assert.Equal(uid, Const.Session.userId);
+        // The platform's sign-in replies, as the Android host sends them: a failure shows its tip, a signed-in
+        // new user gets a farm of its own through 1014.
+        Host.Boot("Check");
+        Assert.True(Play.AtLogin(), "the menu never showed");
+        Play.Do("send Enter LoginCallback 登录失败|0|0|1");
+        Assert.Equal("登录失败", EnterTip());
+        Play.Do("send Enter LoginCallback 1|4711|0|0");
+        Assert.True(Play.AtFarm(), "the platform's sign-in never reached the farm");
+        Assert.True(Play.Logged("?op=1014&") && Const.Session.userId != uid);
     }
 
     [Fact]
@@ -112,20 +120,6 @@ public class FarmJobTests
         Assert.False(Bubble.instance.showState);
     }
 
-    // A finger held on the map (as `touch` does, for longer), slid by (dx, dy) screen pixels before it lifts.
-    static void Hold(BuildDataVo b, float dx, float dy)
-    {
-        Vector3 p = Host.ScreenPoint(b.go) + new Vector3(0, 32, 0);
-        PointerEventData e = new PointerEventData { position = p };
-        EngineHost.MousePosition = p;
-        UITouchArea.instance.OnPointerDown(e);
-        Play.Until(() => false, 0.8f);
-        EngineHost.MousePosition = p + new Vector3(dx, dy, 0);
-        Play.Until(() => false, 0.2f);
-        UITouchArea.instance.OnPointerUp(e);
-        EngineHost.Step();
-    }
-
     [Fact]
     public void PlacingABoughtFlowerBedThenMovingAndTakingItBack()
     {
@@ -133,6 +127,10 @@ public class FarmJobTests
         u.level = 6; // moving needs level 6
         int gold = u.gold, builds = u.BUILD.Count;
         Play.Do("tap UIMain.__btn_shop");
+        Play.Do("tap Tab2");
+        Play.Do("tap Tab2"); // the selected tab stays on, so the next tab's tap switches
+        Play.Do("tap Tab1");
+        Assert.Null(Host.Resolve("21"));
         Play.Do("tap Tab2");
         Assert.True(Play.Until(() => Host.Resolve("21") != null, 2), "no flower bed on sale");
         Play.Do("tap 21");
@@ -143,11 +141,11 @@ public class FarmJobTests
         BuildDataVo bed = u.BUILD.Values.Single(b => b.staticId == 5001);
         int x = bed.x, y = bed.y;
         Assert.True(Play.Until(() => !UIDialog.DIALOG_IS_OPEN, 3), "the shop never closed");
-        Hold(bed, 0, 128); // two cells up the screen: x+2, y+2
+        Play.Do("touch " + bed.go.name + " for 0.8 by 0 128"); // held, then dragged two cells up the screen: x+2, y+2
         Assert.True(UIMoveBar.instance.__btn_tkback.activeSelf, "no take-back in the move bar");
         Play.Do("tap UIMoveBar.__btn_submit");
         Assert.Equal((x + 2, y + 2), (bed.x, bed.y));
-        Hold(bed, 0, 0);
+        Play.Do("touch " + bed.go.name + " for 0.8");
         Play.Do("tap UIMoveBar.__btn_tkback");
         Assert.DoesNotContain(bed, u.BUILD.Values);
         Assert.Equal(1, u.itemNum(ItemVo.list.Values.Single(i => i.typeId == 2 && i.buildId == 5001).id));

@@ -193,5 +193,15 @@ public class ProfileJobTests
         Play.Do("tap UIMain.__btn_menu_toggle");
         Play.Do("wait 0.6");
         Assert.Equal(-120, shop.anchoredPosition.y, 1);
+        // The camera: dragging the map pans it with the finger, a pinch zooms within Build's limits.
+        Transform cam = Build.instance.__go_camera.transform;
+        Vector3 at = cam.localPosition;
+        Play.Do("touch 640 200 by 200 -100");
+        Assert.Equal(at.x - 200, cam.localPosition.x, 1);
+        Assert.Equal(at.y + 100, cam.localPosition.y, 1);
+        Play.Do("pinch 300");
+        Assert.Equal(0.5f, Camera.main.orthographicSize);
+        Play.Do("pinch -300");
+        Assert.Equal(1.5f, Camera.main.orthographicSize);
     }
 }

@@ -139,6 +139,9 @@ namespace UnityEngine {
         /// <summary>What Input.mousePosition reads (screen pixels).</summary>
         public static Vector3 MousePosition;
 
+        /// <summary>What Input.touchCount and Input.GetTouch read: the fingers on the screen.</summary>
+        public static Touch[] Touches = new Touch[0];
+
         /// <summary>Whether the platform's billing stand-in reports a purchase as paid (only a test sets it).</summary>
         public static bool BillingPays;
 
@@ -464,7 +467,7 @@ namespace UnityEngine {
         internal static void Post(Action action) { lock (nextFrame) nextFrame.Add(action); }
 
         /// <summary>Calls method `name` with `arg` on the components of the live object named `target`, as UnitySendMessage does.</summary>
-        internal static void SendMessage(string target, string name, string arg) {
+        public static void SendMessage(string target, string name, string arg) {
             foreach (GameObject g in live) {
                 if (g.destroyed || g.name != target) continue;
                 foreach (Component c in g.comps.ToArray()) {

@@ -20,10 +20,20 @@ public class UIEventListener : MonoBehaviour {
     }
 }
 
-public class UIDraggableCamera : MonoBehaviour { }
+public class UIDraggableCamera : MonoBehaviour {
+    // Moves the camera against a drag of `delta` screen pixels, so the map stays under the finger.
+    public void Drag(Vector2 delta) {
+        transform.position -= (Vector3)delta * (2 * GetComponent<Camera>().orthographicSize / Screen.height);
+    }
+}
 
 public class UIDragCamera : MonoBehaviour {
     public UIDraggableCamera draggableCamera;
+
+    // NGUI's drag message: the finger pressed on this object moved by `delta` screen pixels.
+    public void OnDrag(Vector2 delta) {
+        if (enabled && draggableCamera != null) draggableCamera.Drag(delta);
+    }
 }
 
 public class UICamera : MonoBehaviour {

@@ -23,8 +23,8 @@ namespace UnityEngine {
 
     public static class Input {
         public static Vector3 mousePosition { get { return EngineHost.MousePosition; } }
-        public static int touchCount { get { return 0; } }
-        public static Touch GetTouch(int index) { throw new IndexOutOfRangeException("Index out of bounds."); }
+        public static int touchCount { get { return EngineHost.Touches.Length; } }
+        public static Touch GetTouch(int index) { return EngineHost.Touches[index]; }
     }
 
     public static class Screen {

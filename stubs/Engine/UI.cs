@@ -56,17 +56,23 @@ namespace UnityEngine.UI {
     public class Toggle : Selectable, IPointerClickHandler {
         public class ToggleEvent : UnityEvent<bool> { }
         public ToggleEvent onValueChanged = new ToggleEvent();
+        public ToggleGroup group;
         bool _isOn;
         public bool isOn {
             get { return _isOn; }
             set {
                 if (_isOn == value) return;
                 _isOn = value;
+                if (value && group != null)
+                    foreach (Toggle t in group.GetComponentsInChildren<Toggle>()) if (t != this && t.group == group) t.isOn = false;
                 onValueChanged.Invoke(value);
             }
         }
-        public virtual void OnPointerClick(PointerEventData eventData) { if (isActiveAndEnabled) isOn = !isOn; }
+        public virtual void OnPointerClick(PointerEventData eventData) { if (isActiveAndEnabled && !(isOn && group != null)) isOn = !isOn; }
     }
+
+    /// <summary>Its toggles are on one at a time, and a tap on the one that is on leaves it on.</summary>
+    public class ToggleGroup : UIBehaviour { }
 
     public class InputField : Selectable {
         public string text = "";

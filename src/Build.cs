@@ -425,6 +425,11 @@ public class Build : MonoBehaviour
 				return;
 			}
 
+			// 返回键：退出游戏
+			if(UnityEngine.Input.GetKeyDown(KeyCode.Escape)) {
+				UIDialog.instance.show("UI_DIALOG_LOGOUT");
+			}
+
 
 			if(isDown) {
 				// 计算坐标

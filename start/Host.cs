@@ -1,6 +1,6 @@
 // Stands in for the Unity player's input and screen: boots a scene, runs frames, and turns typed commands
-// into taps, typing, map touches, holds, drags and pinches, and the Android host's messages; prints the log and
-// every text that changes on screen.
+// into taps, typing, map touches, holds, drags and pinches, key presses and the Android host's messages; prints
+// the log and every text that changes on screen.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -21,7 +21,7 @@ namespace GameStart {
         static bool registered;
 
         public const string Usage = "commands: tap <Class>.<field> | tap <name>[#n] | tap <Class>#<name> | type <Class>.<field> <text> | "
-            + "touch X Y|<name> [for <seconds>] [by DX DY] | pinch <pixels> | send <object> <method> <message> | wait <seconds> | scene | quit";
+            + "touch X Y|<name> [for <seconds>] [by DX DY] | pinch <pixels> | key <KeyCode> | send <object> <method> <message> | wait <seconds> | scene | quit";
 
         static void Print(string s) {
             capture?.AppendLine(s);
@@ -89,6 +89,11 @@ namespace GameStart {
                     return;
                 case "pinch" when float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out float spread):
                     Pinch(spread);
+                    return;
+                case "key" when Enum.TryParse(arg, out KeyCode key):
+                    EngineHost.KeyDown = key;
+                    EngineHost.Step();
+                    EngineHost.KeyDown = null;
                     return;
                 case "send" when w.Length > 2:
                     string[] call = w[2].Split(' ', 2);

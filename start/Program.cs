@@ -15,7 +15,7 @@ namespace GameStart {
                 ended = true;
             }) { IsBackground = true }.Start();
             while (!Host.Quit && !EngineHost.QuitRequested) {
-                while (!Host.Quit && lines.TryDequeue(out string cmd)) Host.Execute(cmd);
+                while (!Host.Quit && !EngineHost.QuitRequested && lines.TryDequeue(out string cmd)) Host.Execute(cmd);
                 if (ended && lines.IsEmpty) break;
                 EngineHost.Step();
                 Thread.Sleep(16);

@@ -136,6 +136,19 @@ public class ProfileJobTests
     public void SettingsSwitchSoundAndLogOutToLogin()
     {
         Play.NewPlayer();
+        // The device's back key asks to leave: closing stays on the farm, leaving saves (1013) and ends the game.
+        Play.Do("key Escape");
+        Assert.True(Open("__go_logout"), "the back key showed no exit dialog");
+        Play.Do("tap Logout.__btn_close");
+        Assert.True(Play.Until(() => !UIDialog.DIALOG_IS_OPEN, 2), "the exit dialog never closed");
+        Play.Do("key Escape");
+        Play.Mark();
+        Play.Do("tap Logout.__btn_submit");
+        Assert.True(Play.Logged("?op=1013&") && EngineHost.QuitRequested, "leaving did not save and end the game");
+        GameStart.Host.Boot("Check"); // started again
+        Assert.True(Play.AtLogin(), "the menu never showed");
+        Play.Do("tap Enter.__btn_quick");
+        Assert.True(Play.AtFarm(), "quick login never reached the farm");
         bool music = Sound.instance.music, sound = Sound.instance.sound;
         Play.Do("tap UIMain.__btn_setting");
         Play.Do("tap Setting.__btn_music");

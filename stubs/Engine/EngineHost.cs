@@ -142,6 +142,9 @@ namespace UnityEngine {
         /// <summary>What Input.touchCount and Input.GetTouch read: the fingers on the screen.</summary>
         public static Touch[] Touches = new Touch[0];
 
+        /// <summary>What Input.GetKeyDown reads: the key pressed in this frame.</summary>
+        public static KeyCode? KeyDown;
+
         /// <summary>Whether the platform's billing stand-in reports a purchase as paid (only a test sets it).</summary>
         public static bool BillingPays;
 

@@ -25,7 +25,10 @@ namespace UnityEngine {
         public static Vector3 mousePosition { get { return EngineHost.MousePosition; } }
         public static int touchCount { get { return EngineHost.Touches.Length; } }
         public static Touch GetTouch(int index) { return EngineHost.Touches[index]; }
+        public static bool GetKeyDown(KeyCode key) { return EngineHost.KeyDown == key; }
     }
+
+    public enum KeyCode { Escape = 27 }
 
     public static class Screen {
         public static int width { get { return 1280; } }

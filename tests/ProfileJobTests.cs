@@ -136,6 +136,19 @@ public class ProfileJobTests
     public void SettingsSwitchSoundAndLogOutToLogin()
     {
         Play.NewPlayer();
+        // The device's back key asks to leave: closing stays on the farm, leaving saves (1013) and ends the game.
+        Play.Do("key Escape");
+        Assert.True(Open("__go_logout"), "the back key showed no exit dialog");
+        Play.Do("tap Logout.__btn_close");
+        Assert.True(Play.Until(() => !UIDialog.DIALOG_IS_OPEN, 2), "the exit dialog never closed");
+        Play.Do("key Escape");
+        Play.Mark();
+        Play.Do("tap Logout.__btn_submit");
+        Assert.True(Play.Logged("?op=1013&") && EngineHost.QuitRequested, "leaving did not save and end the game");
+        GameStart.Host.Boot("Check"); // started again
+        Assert.True(Play.AtLogin(), "the menu never showed");
+        Play.Do("tap Enter.__btn_quick");
+        Assert.True(Play.AtFarm(), "quick login never reached the farm");
         bool music = Sound.instance.music, sound = Sound.instance.sound;
         Play.Do("tap UIMain.__btn_setting");
         Play.Do("tap Setting.__btn_music");
@@ -182,5 +195,15 @@ public class ProfileJobTests
         Play.Do("tap UIMain.__btn_menu_toggle");
         Play.Do("wait 0.6");
         Assert.Equal(-120, shop.anchoredPosition.y, 1);
+        // The camera: dragging the map pans it with the finger, a pinch zooms within Build's limits.
+        Transform cam = Build.instance.__go_camera.transform;
+        Vector3 at = cam.localPosition;
+        Play.Do("touch 640 200 by 200 -100");
+        Assert.Equal(at.x - 200, cam.localPosition.x, 1);
+        Assert.Equal(at.y + 100, cam.localPosition.y, 1);
+        Play.Do("pinch 300");
+        Assert.Equal(0.5f, Camera.main.orthographicSize);
+        Play.Do("pinch -300");
+        Assert.Equal(1.5f, Camera.main.orthographicSize);
     }
 }

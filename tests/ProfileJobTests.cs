@@ -83,7 +83,7 @@ public class ProfileJobTests
         Play.Do("type SetSign.__txt_sign 今天的麦子真好");
         Play.Do("tap SetSign.__btn_submit");
         Assert.True(Play.Until(() => u.sign == "今天的麦子真好", 10), "sign never saved");
-        Assert.False(Open("UI_DIALOG_SET_SIGN"));
+        Assert.False(Open("__go_set_sign"));
     }
 
     [Fact]

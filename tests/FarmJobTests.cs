@@ -37,10 +37,7 @@ public class FarmJobTests
         string[] account = Util.cookie();
         Assert.True(uid > 0 && account[0] != null && account[1] != null);
         // Quick start again: the kept account logs in (op 1002) instead of a new one.
-        Host.Boot("Check");
-        Assert.True(Play.AtLogin(), "the menu never showed");
-        Play.Do("tap Enter.__btn_quick");
-        Assert.True(Play.AtFarm(), "quick login never reached the farm");
+        Play.QuickStart();
         Assert.Equal(uid, Const.Session.userId);
         // The account form: a wrong password gives the server's tip, the right one the farm.
         Util.delCookie();

@@ -88,6 +88,16 @@ public static class Play
     /// <summary>Frames until NMain is loaded and its opening is over.</summary>
     public static bool AtFarm() { return Until(() => EngineHost.SceneName == "NMain" && Build.instance != null && Build.instance.overEnter, 40); }
 
+    /// <summary>The game started (again): Check, Login, quick start (the saved account, else a new one), Loading,
+    /// NMain with the opening over.</summary>
+    public static void QuickStart()
+    {
+        Host.Boot("Check");
+        Assert.True(AtLogin(), "Login never showed");
+        Do("tap Enter.__btn_quick");
+        Assert.True(AtFarm(), "NMain never opened");
+    }
+
     /// <summary>A new player on the own farm: Check, Login, quick start (a new account), Loading, NMain
     /// with the opening over. Unless `guide`, the tutorial is marked done so every dialog opens.</summary>
     public static UserData NewPlayer(bool guide = false)
@@ -95,10 +105,7 @@ public static class Play
         Start();
         Mark();
         Util.delCookie();
-        Host.Boot("Check");
-        Assert.True(AtLogin(), "Login never showed");
-        Do("tap Enter.__btn_quick");
-        Assert.True(AtFarm(), "NMain never opened");
+        QuickStart();
         if (!guide) UserData.instance.step = 1059;
         Mark();
         return UserData.instance;

@@ -145,10 +145,7 @@ public class ProfileJobTests
         Play.Mark();
         Play.Do("tap Logout.__btn_submit");
         Assert.True(Play.Logged("?op=1013&") && EngineHost.QuitRequested, "leaving did not save and end the game");
-        GameStart.Host.Boot("Check"); // started again
-        Assert.True(Play.AtLogin(), "the menu never showed");
-        Play.Do("tap Enter.__btn_quick");
-        Assert.True(Play.AtFarm(), "quick login never reached the farm");
+        Play.QuickStart(); // started again
         bool music = Sound.instance.music, sound = Sound.instance.sound;
         Play.Do("tap UIMain.__btn_setting");
         Play.Do("tap Setting.__btn_music");

@@ -25,13 +25,19 @@ public class SocialJobTests
         return EngineHost.SceneName == "NMain" && Const.Session.viewId == viewId && Build.instance != null && Build.instance.overEnter;
     }
 
-    /// <summary>Looks a player up in the friends dialog and visits their farm from the profile card.</summary>
-    static void Visit(int uid)
+    /// <summary>Looks a player up in the friends dialog: their profile card shows.</summary>
+    static void Profile(int uid)
     {
         Play.Do("tap UIMain.__btn_friend");
         Play.Do("type dialog.Friend.__txt_keyword " + uid);
         Play.Do("tap dialog.Friend.__btn_search");
         Assert.True(Play.Until(() => Shown(UserDetail.instance) && UserDetail.instance.__txt_id.text == uid.ToString(), 5), "no profile card");
+    }
+
+    /// <summary>Visits a player's farm from the profile card.</summary>
+    static void Visit(int uid)
+    {
+        Profile(uid);
         Play.Do("tap UserDetail.__btn_visit");
         Assert.True(Play.Until(() => Loaded(uid), 30), "the friend's farm never opened");
     }
@@ -169,17 +175,11 @@ public class SocialJobTests
     {
         int host = NewFarm();
         int me = NewFarm();
-        Play.Do("tap UIMain.__btn_friend");
-        Play.Do("type dialog.Friend.__txt_keyword " + host);
-        Play.Do("tap dialog.Friend.__btn_search");
-        Assert.True(Play.Until(() => Shown(UserDetail.instance), 5), "no profile card");
+        Profile(host);
         Play.Do("tap UserDetail.__btn_invite");
         // The game starts again on a device that has cached no tasks: the friend is in the HUD's strip.
         System.IO.File.Delete(Util.DATA_PATH + "/task.dy");
-        Host.Boot("Check");
-        Assert.True(Play.AtLogin());
-        Play.Do("tap Enter.__btn_quick");
-        Assert.True(Play.AtFarm());
+        Play.QuickStart();
         int[] tasks = UserData.instance.TASK.Keys.ToArray();
         Play.Do("tap UIFriendItem#" + host);
         Assert.True(Play.Until(() => Loaded(host), 30), "the friend's farm never opened");

@@ -155,10 +155,7 @@ public class WorkJobTests
         Play.Do("wait 1");
         Recv.time_save();
         Play.Do("wait 1");
-        GameStart.Host.Boot("Check");
-        Assert.True(Play.AtLogin());
-        Play.Do("tap Enter.__btn_quick");
-        Assert.True(Play.AtFarm());
+        Play.QuickStart();
         Assert.Equal((diamond + 2).ToString(), UIStatus.instance.__txt_diamond.text);
     }
 

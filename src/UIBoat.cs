@@ -377,8 +377,9 @@ public class UIBoat : MonoBehaviour
 				if (p.op.Equals("9003"))
 				{
                     // The departing boat glides back to the offshore point before it is destroyed.
-                    __go_gangkou[int.Parse(pos) - 1].transform.FindChild("Boat/boat").DOLocalMove(new Vector3(-180, -80, 0), 2f).OnComplete(delegate() {
-                    	Destroy(__go_gangkou[int.Parse(pos) - 1].transform.FindChild("Boat/boat").gameObject);	
+                    Transform left = __go_gangkou[int.Parse(pos) - 1].transform.FindChild("Boat/boat");
+                    left.DOLocalMove(new Vector3(-180, -80, 0), 2f).OnComplete(delegate() {
+                    	Destroy(left.gameObject);	
                     });
 
 					UserData.instance.BERTH[pos]["userId"] = 0;
@@ -405,8 +406,9 @@ public class UIBoat : MonoBehaviour
 				Parse p = libs.util.Json.parse(res[i]);
 				if (p.op.Equals("9003"))
 				{
-					__go_gangkou[int.Parse(pos) - 1].transform.FindChild("Boat/boat").DOLocalMove(new Vector3(-180, -80, 0), 2f).OnComplete(delegate() {
-						Destroy(__go_gangkou[int.Parse(pos) - 1].transform.FindChild("Boat/boat").gameObject);	
+					Transform expelled = __go_gangkou[int.Parse(pos) - 1].transform.FindChild("Boat/boat");
+					expelled.DOLocalMove(new Vector3(-180, -80, 0), 2f).OnComplete(delegate() {
+						Destroy(expelled.gameObject);	
 					});
 
 					UserData.instance.BERTH[pos]["userId"] = 0;

@@ -217,12 +217,13 @@ public class SocialJobTests
     public void A23_BoatBerthsAtAFriendsPortAndIsTakenBack()
     {
         int host = NewFarm();
-        UserData.instance.level = 10; // the first port opens at level 10
+        string[] account = Util.cookie();
+        UserData.instance.level = 20; // ports 1 and 2 open at levels 10 and 20
         Recv.time_save(); // as HTTP's ping does every 20 s
         Play.Do("wait 1");
         int me = NewFarm();
         Visit(host);
-        GameObject port = UIBoat.instance.__go_gangkou[0];
+        GameObject port = UIBoat.instance.__go_gangkou[0], port2 = UIBoat.instance.__go_gangkou[1];
         Assert.True(Play.Until(() => port.transform.FindChild("Active").gameObject.activeSelf, 3), "port 1 stays locked");
         Tap(port);
         Assert.True(Play.Until(() => Shown(Boat.instance) && Rows<BoatItem>(Boat.instance.__go_content).Length > 0, 5), "no boats to berth");
@@ -234,6 +235,21 @@ public class SocialJobTests
         Tap(port);
         Assert.True(Shown(BoatBerth.intsance) && BoatBerth.intsance.__btn_takeback.gameObject.activeSelf);
         Play.Do("tap BoatBerth.__btn_takeback");
-        Assert.True(Play.Until(() => UserData.instance.BERTH["1"]["userId"].ToString() == "0" && port.transform.FindChild("Boat/boat") == null, 5), "the boat was not taken back");
+        Assert.True(Play.Until(() => UserData.instance.BERTH["1"]["userId"].ToString() == "0" && !UIDialog.DIALOG_IS_OPEN, 5), "the boat was not taken back");
+        Tap(port2); // another port chosen while the boat glides off: the picker opens for port 2
+        Assert.True(Play.Until(() => port.transform.FindChild("Boat/boat") == null, 5), "the boat that left stays");
+        Assert.True(Play.Until(() => Shown(Boat.instance) && Rows<BoatItem>(Boat.instance.__go_content).Length > 0, 5), "no boats to berth");
+        Tap(Rows<BoatItem>(Boat.instance.__go_content)[0].gameObject);
+        Assert.True(Play.Until(() => port2.transform.FindChild("Boat/boat") != null && !UIDialog.DIALOG_IS_OPEN, 5), "the boat never berthed at port 2");
+        // The owner expels it and chooses another port while it glides off.
+        Util.setCookie(account);
+        Play.QuickStart();
+        port2 = UIBoat.instance.__go_gangkou[1];
+        Assert.True(Play.Until(() => port2.transform.FindChild("Boat/boat") != null, 5), "no boat at port 2");
+        Tap(port2);
+        Play.Do("tap BoatBerth.__btn_expel");
+        Assert.True(Play.Until(() => UserData.instance.BERTH["2"]["userId"].ToString() == "0" && !UIDialog.DIALOG_IS_OPEN, 5), "the boat was not expelled");
+        Tap(UIBoat.instance.__go_gangkou[0]);
+        Assert.True(Play.Until(() => port2.transform.FindChild("Boat/boat") == null, 5), "the expelled boat stays");
     }
 }

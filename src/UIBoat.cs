@@ -129,6 +129,10 @@ public class UIBoat : MonoBehaviour
                 JsonData port = UserData.instance.BERTH[__go_gangkou[i].name];
                 if (int.Parse(port["userId"].ToString()) > 0)
                 {
+                    if (bs.FindChild("boat") != null)
+                    {
+                        Destroy(bs.FindChild("boat").gameObject);
+                    }
                     entity.BoatVo boat = Conf.boat(int.Parse(port["boatSid"].ToString()));
                     GameObject go = GameObject.Instantiate(Resources.Load<GameObject>("Builds/Boat/" + boat.photo)) as GameObject;
                     go.name = "boat";

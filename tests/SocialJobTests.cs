@@ -246,6 +246,11 @@ public class SocialJobTests
         Play.QuickStart();
         port2 = UIBoat.instance.__go_gangkou[1];
         Assert.True(Play.Until(() => port2.transform.FindChild("Boat/boat") != null, 5), "no boat at port 2");
+        Tap(UIBoat.instance.__go_market); // choosing the boat on show draws the berthed boats again
+        Assert.True(Play.Until(() => Shown(Boat.instance) && Rows<BoatItem>(Boat.instance.__go_content).Length > 0, 5), "no boats listed");
+        Tap(Rows<BoatItem>(Boat.instance.__go_content)[0].gameObject);
+        Play.Do("tap Boat.__btn_close");
+        Assert.True(Play.Until(() => !UIDialog.DIALOG_IS_OPEN, 2));
         Tap(port2);
         Play.Do("tap BoatBerth.__btn_expel");
         Assert.True(Play.Until(() => UserData.instance.BERTH["2"]["userId"].ToString() == "0" && !UIDialog.DIALOG_IS_OPEN, 5), "the boat was not expelled");

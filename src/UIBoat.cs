@@ -152,9 +152,9 @@ public class UIBoat : MonoBehaviour
                 }
                 else
                 {
-                    if (bs.FindChild(__go_gangkou[i].name) != null)
+                    if (bs.FindChild("boat") != null)
                     {
-                        Destroy(bs.FindChild(__go_gangkou[i].name).gameObject);
+                        Destroy(bs.FindChild("boat").gameObject);
                     }
                 }
             }

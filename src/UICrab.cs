@@ -50,7 +50,7 @@ public class UICrab : MonoBehaviour {
 				return;
 			}
 			// 随机产生螃蟹位置
-			int ran = Random.Range( 1, trans.Length - 1);
+			int ran = Random.Range( 1, trans.Length );
 			Vector3 _v3 = new Vector3( trans[ran].localPosition.x, trans[ran].localPosition.y, 0 );
 			// 克隆一个螃蟹
 			GameObject go = (GameObject)Object.Instantiate( __go_crab );

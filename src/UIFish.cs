@@ -49,7 +49,7 @@ public class UIFish : MonoBehaviour {
 				return;
 			}
 			// 随机产生鱼位置
-			int ran = Random.Range( 1, trans.Length - 1);
+			int ran = Random.Range( 1, trans.Length );
 			Vector3 _v3 = new Vector3( trans[ran].localPosition.x, trans[ran].localPosition.y, 0 );
 			// 克隆一条鱼
 			GameObject go = (GameObject)Object.Instantiate( __go_fish );

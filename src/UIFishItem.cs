@@ -17,7 +17,7 @@ public class UIFishItem : MonoBehaviour {
 		if( path[0].x > transform.localPosition.x ){
 			transform.localRotation = new Quaternion( 0, -180, 0, 0 );
 		}else{
-			transform.localRotation = new Quaternion( 0, 0, 0, 0 );
+			transform.localRotation = new Quaternion( 0, 0, 0, 1 );
 		}
 
 		// Each leg turns the fish to face its next waypoint; 999 yoyo loops of 20 s each keep it
@@ -27,7 +27,7 @@ public class UIFishItem : MonoBehaviour {
 				if( path[index].x > transform.localPosition.x ){
 					transform.localRotation = new Quaternion( 0, -180, 0, 0 );
 				}else{
-					transform.localRotation = new Quaternion( 0, 0, 0, 0 );
+					transform.localRotation = new Quaternion( 0, 0, 0, 1 );
 				}
 			}
 		} ).SetEase(Ease.Linear).SetLoops(999, LoopType.Yoyo);

@@ -129,6 +129,10 @@ public class UIBoat : MonoBehaviour
                 JsonData port = UserData.instance.BERTH[__go_gangkou[i].name];
                 if (int.Parse(port["userId"].ToString()) > 0)
                 {
+                    if (bs.FindChild("boat") != null)
+                    {
+                        Destroy(bs.FindChild("boat").gameObject);
+                    }
                     entity.BoatVo boat = Conf.boat(int.Parse(port["boatSid"].ToString()));
                     GameObject go = GameObject.Instantiate(Resources.Load<GameObject>("Builds/Boat/" + boat.photo)) as GameObject;
                     go.name = "boat";
@@ -148,9 +152,9 @@ public class UIBoat : MonoBehaviour
                 }
                 else
                 {
-                    if (bs.FindChild(__go_gangkou[i].name) != null)
+                    if (bs.FindChild("boat") != null)
                     {
-                        Destroy(bs.FindChild(__go_gangkou[i].name).gameObject);
+                        Destroy(bs.FindChild("boat").gameObject);
                     }
                 }
             }
@@ -377,8 +381,9 @@ public class UIBoat : MonoBehaviour
 				if (p.op.Equals("9003"))
 				{
                     // The departing boat glides back to the offshore point before it is destroyed.
-                    __go_gangkou[int.Parse(pos) - 1].transform.FindChild("Boat/boat").DOLocalMove(new Vector3(-180, -80, 0), 2f).OnComplete(delegate() {
-                    	Destroy(__go_gangkou[int.Parse(pos) - 1].transform.FindChild("Boat/boat").gameObject);	
+                    Transform left = __go_gangkou[int.Parse(pos) - 1].transform.FindChild("Boat/boat");
+                    left.DOLocalMove(new Vector3(-180, -80, 0), 2f).OnComplete(delegate() {
+                    	Destroy(left.gameObject);	
                     });
 
 					UserData.instance.BERTH[pos]["userId"] = 0;
@@ -405,8 +410,9 @@ public class UIBoat : MonoBehaviour
 				Parse p = libs.util.Json.parse(res[i]);
 				if (p.op.Equals("9003"))
 				{
-					__go_gangkou[int.Parse(pos) - 1].transform.FindChild("Boat/boat").DOLocalMove(new Vector3(-180, -80, 0), 2f).OnComplete(delegate() {
-						Destroy(__go_gangkou[int.Parse(pos) - 1].transform.FindChild("Boat/boat").gameObject);	
+					Transform expelled = __go_gangkou[int.Parse(pos) - 1].transform.FindChild("Boat/boat");
+					expelled.DOLocalMove(new Vector3(-180, -80, 0), 2f).OnComplete(delegate() {
+						Destroy(expelled.gameObject);	
 					});
 
 					UserData.instance.BERTH[pos]["userId"] = 0;

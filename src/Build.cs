@@ -93,9 +93,8 @@ public class Build : MonoBehaviour
 			return;
 		}
 
-		// The check passes when either axis moved under 3 units, so a drag along one axis still
-		// counts as a tap.
-		if(Mathf.Abs(__go_camera.transform.localPosition.x - sx) < 3.0f || Mathf.Abs(__go_camera.transform.localPosition.y - sy) < 3.0f) {
+		// The check passes only when neither axis moved 3 units or more, so a drag is no tap.
+		if(Mathf.Abs(__go_camera.transform.localPosition.x - sx) < 3.0f && Mathf.Abs(__go_camera.transform.localPosition.y - sy) < 3.0f) {
 			if(!instance.isMove) {
 				if(Const.Session.userId == Const.Session.viewId) {
 					if(Adorn.instance.lawn.ContainsKey("x" + mx + "y" + my)) {
@@ -130,7 +129,7 @@ public class Build : MonoBehaviour
 		}
 
 		if(sBuildId != null && !sBuildId.Equals(string.Empty) && !isMove) {
-			if(Mathf.Abs(__go_camera.transform.localPosition.x - sx) < 3.0f || Mathf.Abs(__go_camera.transform.localPosition.y - sy) < 3.0f) {
+			if(Mathf.Abs(__go_camera.transform.localPosition.x - sx) < 3.0f && Mathf.Abs(__go_camera.transform.localPosition.y - sy) < 3.0f) {
 				Sound.instance.Play("ButtonOn");
 
 				if(UserData.instance.BUILD[sBuildId].typeId == 6) {
@@ -522,7 +521,7 @@ public class Build : MonoBehaviour
 						if(UserData.instance.level <= 5) {
 							return;
 						}
-						if(Mathf.Abs(__go_camera.transform.localPosition.x - sx) < 3.0f || Mathf.Abs(__go_camera.transform.localPosition.y - sy) < 3.0f) {
+						if(Mathf.Abs(__go_camera.transform.localPosition.x - sx) < 3.0f && Mathf.Abs(__go_camera.transform.localPosition.y - sy) < 3.0f) {
 							Debug.Log("name: " + UserData.instance.BUILD[sBuildId].name + " - " + sBuildId);
 
 							oBuildId = sBuildId;

@@ -57,7 +57,7 @@ public class Tools {
         }
         else if (Util.dt2time() - etime + 1 >= vo.time1)
         {
-            return vo.shape2;
+            return vo.shape1;
         }
         return string.Empty;
     }

@@ -107,10 +107,13 @@ public class FarmJobTests
         BuildDataVo field = u.BUILD["2"];
         Assert.True(Play.Until(() => field.status == 4, 5), "the wheat never ripened");
         Touch(field); // harvested: the field is empty
+        Play.Do("touch " + field.go.name + " by 300 0"); // a pan along one axis is no tap
+        Assert.False(Play.Until(() => Bubble.instance.showState, 1), "a pan opened the seed bubble");
         Touch(field);
         Assert.True(Play.Until(() => Bubble.instance.showState, 3), "no seed bubble");
         int wheat = u.itemNum(1001);
         Play.Do("tap BubbleItem#Item0"); // level 1 grows wheat only
+        Assert.Equal("xiaomai_1", field.shape); // the first stage's look
         Assert.Equal(1001, field.args1);
         Assert.Equal(wheat - 1, u.itemNum(1001));
         Assert.Equal(3, field.status);

@@ -404,7 +404,7 @@ public class BuildDataVo
         });
       } else if (work.Count > 0) {
         if (isAll) {
-          UserData.instance.consume (2, sPrice (), delegate(bool s) {
+          UserData.instance.consume (2, aPrice (), delegate(bool s) {
             if (s) {
               //生产全部变成完成的物品
               for (int i = 0; i < work.Count; i++) {

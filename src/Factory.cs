@@ -55,8 +55,7 @@ public partial class Factory : MonoBehaviour {
 	/// </summary>
 	private Dictionary<int, GameObject> listItem = new Dictionary<int, GameObject>();
 	/// <summary>
-	/// Compact layout with three buttons, used when three or fewer items are unlocked; its keys
-	/// must cover every item slot that is filled.
+	/// Compact layout with three buttons, used when the items shown fill no slot past the third.
 	/// </summary>
 	private Dictionary<int, GameObject> listBtem = new Dictionary<int, GameObject>();
 	private Dictionary<int, GameObject> detailItem = new Dictionary<int, GameObject>();
@@ -193,10 +192,13 @@ public partial class Factory : MonoBehaviour {
 		item.Add (8, conf.itemId8);
 		int count = 0;
 		foreach(int key in item.Keys){
-			// Only items with an id above zero whose unlock level the player has reached are
-			// counted; that count picks the layout.
-			if (item[key]>0 && UserData.instance.level >= Conf.item(item[key]).unlock) {
-				count++;
+			// The last slot shown picks the layout: the lists show every unlocked item up to the
+			// first locked one, which shows too.
+			if (item[key]>0) {
+				count = key;
+				if (UserData.instance.level < Conf.item(item[key]).unlock) {
+					break;
+				}
 			}
 		}
 		Debug.Log ("count: "+count);

@@ -340,6 +340,12 @@ public class Storage : MonoBehaviour
                 break;
             }
         }
+        // Cells past the items left are emptied, so none keeps an item that was used up.
+        for (; index < elemList.Count; index++)
+        {
+            elemList[index].unblink();
+            elemList[index].clear();
+        }
 
         __go_loading.SetActive(false);
     }
@@ -392,6 +398,7 @@ public class StorageItem : MonoBehaviour, IPointerClickHandler, IEventSystemHand
      */
     public void clear()
     {
+        itemId = -1;
         __go_num.SetActive(false);
         __img_icon.gameObject.SetActive(false);
     }

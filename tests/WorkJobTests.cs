@@ -7,14 +7,14 @@ using Xunit;
 
 public class WorkJobTests
 {
-    // A bakery (4001) with one queue slot, as the shop and a finished construction leave it (a long grind
-    // for a new player): added to the farm's data and drawn by Build as at load.
-    static BuildDataVo Bakery(UserData u, string complete = "")
+    // A bakery (4001, or the workshop named) with one queue slot, as the shop and a finished construction
+    // leave it (a long grind for a new player): added to the farm's data and drawn by Build as at load.
+    static BuildDataVo Bakery(UserData u, string complete = "", string build = "4001")
     {
         u.level = 2;
         u.buildCount++;
         int t = Util.dt2time();
-        BuildDataVo b = new BuildDataVo(u.buildCount.ToString(), "4001|1|" + t + "|12|12|1|" + t + "|1|{\"work\":[],\"complete\":[" + complete + "]}|" + t);
+        BuildDataVo b = new BuildDataVo(u.buildCount.ToString(), build + "|1|" + t + "|12|12|1|" + t + "|1|{\"work\":[],\"complete\":[" + complete + "]}|" + t);
         u.BUILD[b.id.ToString()] = b;
         Build.instance.doCreate(b);
         return b;
@@ -69,6 +69,45 @@ public class WorkJobTests
         Assert.Empty(bakery.work);
         Assert.Equal(diamond - 1, u.diamond);
         Assert.Equal(busy - 1, u.worker);
+    }
+
+    [Fact]
+    public void SpeedingUpAllPaysForEveryQueuedItem()
+    {
+        UserData u = Play.NewPlayer();
+        BuildDataVo bakery = Bakery(u);
+        bakery.args1 = 2; // two queue slots
+        Touch(bakery);
+        Play.Do("tap 2001");
+        Play.Do("tap Factory.__btn_dowork");
+        Play.Do("tap Factory.__btn_dowork");
+        int diamond = u.diamond;
+        Play.Do("tap Factory.__btn_speed");
+        Play.Do("tap SpeedUpConfirm.__btn_submit2");
+        Assert.True(Play.Until(() => bakery.complete.Count == 2, 5), Play.Log.ToString());
+        Assert.Equal(diamond - 2, u.diamond);
+    }
+
+    [Fact]
+    public void FeedMillAtLevelEightListsItsThreeFeedsAndTheNextLocked()
+    {
+        UserData u = Play.NewPlayer();
+        BuildDataVo mill = Bakery(u, "", "4002");
+        u.level = 8; // chicken, cow and pig feed; sheep feed opens at 10
+        Touch(mill);
+        Assert.True(Factory.instance.isShow, Play.Log.ToString());
+        Assert.True(GameStart.Host.Resolve("1022").transform.FindChild("Mask").gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void StorageShowsNoCellForAnItemUsedUp()
+    {
+        UserData u = Play.NewPlayer(); // wheat, corn, chicken and cow feed
+        Play.Do("tap Storage.__btn_storage");
+        Play.Do("tap Storage.__btn_storage");
+        u.ITEM[1020] = 0;
+        Play.Do("tap Storage.__btn_storage");
+        Assert.False(Storage.instance.__go_content.transform.GetChild(3).GetComponent<StorageItem>().__go_num.activeSelf);
     }
 
     [Fact]

@@ -178,7 +178,7 @@ public class Worker : MonoBehaviour {
 		// Vector2.zero means "pick a random walkable cell", so cell (0,0) cannot be asked for
 		// directly.
 		if (Vector2.zero.Equals (target)) {
-			int rand = UnityEngine.Random.Range (0, normalList.Count - 1);
+			int rand = UnityEngine.Random.Range (0, normalList.Count);
 			target = normalList [rand].pos;
 		}
 		go.transform.localPosition = Util.GridPoint (target.x, target.y, 1, 1);
@@ -248,7 +248,7 @@ public class Worker : MonoBehaviour {
 			roleDict [roleId].gotoPos (new Vector2 (build.x, build.y), delegate {
 				build.changeState (type);
 				Destroy (build.Work.gameObject);
-				roleDict.RemoveAt (roleId);
+				roleDict.Remove (build.Work);
 				build.Work = null;
 			});
 		}
@@ -296,7 +296,6 @@ public class Worker : MonoBehaviour {
 		if (plantDict.Contains (itemId)) {
 			return;
 		}
-		plantDict.Add(itemId);
 
 		BuildDataVo buildData = null;
 		foreach(string key in UserData.instance.BUILD.Keys) {
@@ -310,6 +309,7 @@ public class Worker : MonoBehaviour {
 		int roleId = getNearId(buildData);
 
 		if (roleId != -1) {
+			plantDict.Add(itemId);
 			roleDict [roleId].itemId = itemId;
 			UserData.instance.worker ++;
 			UIStatus.instance.update();
@@ -327,7 +327,6 @@ public class Worker : MonoBehaviour {
 		if (feedDict.Contains (buildId)) {
 			return;
 		}
-		feedDict.Add(buildId);
 
 		// BUILD is keyed by the id as a string.
 		BuildDataVo buildData = UserData.instance.BUILD[buildId+""];
@@ -349,6 +348,7 @@ public class Worker : MonoBehaviour {
 		int roleId = getNearId(buildData);
 
 		if (roleId != -1) {
+			feedDict.Add(buildId);
 			roleDict [roleId].buildId = buildId;
 			UserData.instance.worker ++;
 			UIStatus.instance.update();

@@ -232,6 +232,37 @@ public class WorkJobTests
         Assert.Equal((gold + 6).ToString(), UIStatus.instance.__txt_gold.text);
     }
 
+    [Fact]
+    public void WheatSownWhileEveryWorkerIsBusyGetsAWorkerOnceOneIsFree()
+    {
+        UserData u = Play.NewPlayer();
+        Assert.True(Play.Until(() => u.worker == 0, 15), "the first watering never ended");
+        BuildDataVo bakery = Bakery(u);
+        u.level = 4;
+        Play.Do("tap UIMain.__btn_shop");
+        Play.Do("tap Tab4");
+        Play.Until(() => GameStart.Host.Resolve("42") != null, 2);
+        Play.Do("tap 42"); // a feed mill: a worker goes to build it
+        Play.Do("tap UIMoveBar.__btn_submit");
+        Touch(bakery);
+        Play.Do("tap 2001");
+        Play.Do("tap Factory.__btn_dowork"); // the other worker, until the bread is done
+        Play.Do("tap Factory.__btn_close");
+        Assert.Equal(u.workerCount, u.worker);
+        foreach (string id in new[] { "2", "3" })
+        {
+            Assert.True(Play.Until(() => u.BUILD[id].status == 4, 15), "the wheat never ripened");
+            Touch(u.BUILD[id]); // harvested
+            Touch(u.BUILD[id]);
+            Assert.True(Play.Until(() => Bubble.instance.showState, 3), "no seed bubble");
+            int busy = u.worker;
+            Play.Do("tap BubbleItem#Item0");
+            Assert.Equal(3, u.BUILD[id].status);
+            if (id == "2") Assert.True(Play.Until(() => u.worker < u.workerCount, 15), "no worker came free");
+            else Assert.Equal(busy + 1, u.worker);
+        }
+    }
+
     static int Rabbits() { return GameStart.Host.AllObjects().Count(o => o.name == "ROLE" && o.activeInHierarchy); }
 
     [Fact]

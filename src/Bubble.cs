@@ -52,7 +52,10 @@ public class Bubble : MonoBehaviour {
                 }
             }
             // Layout is picked by unlocked count: three unlocked products use __go_content[2];
-            // zero gives -1 and fails on use.
+            // with none unlocked there is nothing to offer, so no bubble opens.
+            if (unlock.Count == 0) {
+                return;
+            }
             index = unlock.Count - 1;
         }
         float x = data.go.transform.localPosition.x;

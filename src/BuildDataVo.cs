@@ -571,7 +571,7 @@ public class BuildDataVo
     // Rotation (0,180,0,0) as a raw quaternion is a 180 degree turn about Y. Children's z is then
     // mirrored so the draw order stays correct from the other side.
     if (angle == 1) {
-      go.transform.localRotation = new Quaternion (0, 0, 0, 0);
+      go.transform.localRotation = new Quaternion (0, 0, 0, 1);
     } else {
       go.transform.localRotation = new Quaternion (0, 180, 0, 0);
     }

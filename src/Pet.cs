@@ -40,14 +40,14 @@ public class Pet : MonoBehaviour {
 		if (path[0].x < transform.localPosition.x) {
 			transform.localRotation = new Quaternion(0,-180,0,0);
 		} else {
-			transform.localRotation = new Quaternion(0,0,0,0);
+			transform.localRotation = new Quaternion(0,0,0,1);
 		}
 		transform.DOLocalPath(path, 30, DG.Tweening.PathType.Linear, PathMode.Ignore, 10, null).OnWaypointChange((index) =>{
 			if (index < path.Length) {
 				if (path[index].x < transform.localPosition.x) {
 					transform.localRotation = new Quaternion(0,-180,0,0);
 				} else {
-					transform.localRotation = new Quaternion(0,0,0,0);
+					transform.localRotation = new Quaternion(0,0,0,1);
 				}
 			} else {
 				// When the waypoint index reaches past the path, the pet picks its next activity,
@@ -110,8 +110,10 @@ public class Pet : MonoBehaviour {
 
 	public Node[,] nodes { get; set; }
 	IEnumerator randPath () {
-		// Waits one frame so the path is built after the current animation change.
+		// Waits one frame so the path is built after the current animation change; a pet set to
+		// rest meanwhile stays put.
 		yield return null;
+		if (status != 1) yield break;
 
 		nodes = new Node[cols, rows];
 		for (int x=0; x<cols; x++) { 
@@ -126,7 +128,7 @@ public class Pet : MonoBehaviour {
 		target.x = Random.Range(0, cols-2);
 		target.y = Random.Range(0, rows-2);
 		PriorityQueue openList = new PriorityQueue();
-		// position is never updated after moving, so every path starts from this cell.
+		// position is the cell the last path headed for, so a new path starts there.
 		if (position.x < 0)position.x=0;
 		if (position.y < 0)position.y=0;
 		Node start = nodes[(int)position.x, (int)position.y];
@@ -192,6 +194,7 @@ public class Pet : MonoBehaviour {
 				Debug.Log ("path.Length <= 0");
 				randAnimationPath ();
 			} else {
+				position = target;
 				move (path);
 			}
 		}

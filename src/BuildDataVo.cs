@@ -302,16 +302,16 @@ public class BuildDataVo
           if (s) {
             //解析所有类似农田bid数据
             foreach (string bid in UserData.instance.BUILD.Keys) {
-              // callback is invoked once for each entry in BUILD, true for every matching growing
-              // field and false for every other one, so the caller can receive it many times.
+              // Every growing field of this crop is finished at once, and callback is invoked a
+              // single time after the loop.
               if (UserData.instance.BUILD [bid].typeId == 1 && UserData.instance.BUILD [bid].args1 == args1 && UserData.instance.BUILD [bid].status == 3) {
                 UserData.instance.BUILD [bid].etime = 0;
                 UserData.instance.BUILD [bid].update ();
-                callback.Invoke (true);
-              } else {
-                callback.Invoke (false);
               }
             }
+            callback.Invoke (true);
+          } else {
+            callback.Invoke (false);
           }
         });
       } else {
@@ -907,10 +907,9 @@ public class BuildDataVo
     if (Tools.FeedInBuild (staticId) != itemId) {
       return;
     }
-    // Feeds every hungry pet in the tapped cell, one feed item for each, even though the count was
-    // checked only once above.
+    // Feeds every hungry pet in the tapped cell, one feed item for each, while the feed lasts.
     foreach (int index in pet.Keys) {
-      if (x == pet [index].px && y == pet [index].py && pet [index].status == 0) {
+      if (x == pet [index].px && y == pet [index].py && pet [index].status == 0 && UserData.instance.itemNum (itemId) > 0) {
         pet [index].etime = Util.dt2time ();
         UserData.instance.addItem (itemId, -1);
         pet [index].flushStatus (1);

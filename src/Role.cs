@@ -55,7 +55,7 @@ public class Role : MonoBehaviour {
 			}
 		}
 			
-		var rd = UnityEngine.Random.Range (0, Worker.normalList.Count-1);
+		var rd = UnityEngine.Random.Range (0, Worker.normalList.Count);
 		var target = Worker.normalList [rd].pos;
 
 		// New Open List is empty
@@ -188,6 +188,14 @@ public class Role : MonoBehaviour {
 		{
 			position.y = 0;	
 		}
+		// A feed spot past the grid's last row or column (a pen on the map's edge) is taken as the
+		// edge cell.
+		if (target.x >= Worker.instance.cols) {
+			target.x = Worker.instance.cols - 1;
+		}
+		if (target.y >= Worker.instance.rows) {
+			target.y = Worker.instance.rows - 1;
+		}
 		Node start = nodes [(int)position.x, (int)position.y];
 		Node goals = nodes [(int)target.x, (int)target.y];
 		openList.Push (start);
@@ -235,9 +243,18 @@ public class Role : MonoBehaviour {
 			openList.Remove (node);
 		}
 
-		// Target unreachable: the job is not run and the role goes back to wandering.
+		// Target unreachable: the job is not run; a plant or feed job is let go as a finished one is,
+		// and the role goes back to wandering.
 		if (node.pos != target) {
 			Debug.LogWarning("没有找到 : "+target);
+			if (itemId > 0 || buildId > 0) {
+				Worker.instance.plantDict.Remove(itemId);
+				Worker.instance.feedDict.Remove(buildId);
+				itemId = buildId = 0;
+				doWork = false;
+				UserData.instance.worker--;
+				UIStatus.instance.update();
+			}
 			StartCoroutine(findPath());
 		} else {			
 			ArrayList al = new ArrayList ();

@@ -49,6 +49,8 @@ public class UIMoveBar : MonoBehaviour {
 		typeId = vo.typeId;
 		ox = vo.x;
 		oy = vo.y;
+		lastX = -1;
+		lastY = -1;
 		gameObject.SetActive (true);
 
 		drawGrid( vo );
@@ -384,25 +386,37 @@ public class UIMoveBar : MonoBehaviour {
 		}
 
 		// After moving back to ox/oy, the joining pieces are worked out again from the original
-		// neighbours.
+		// neighbours; a moved building's old neighbours show again the pieces the drag hid.
 		if (vo.continuous == 2){
 			if (Build.instance.getNeighbour(ox + 1, oy, vo.staticId) != null){
 				vo.go.transform.FindChild("Build/Background1").gameObject.SetActive(true);
+				if (mode.Equals (MOVE)){
+					UserData.instance.BUILD[Build.instance.getNeighbour(ox + 1, oy, vo.staticId)].go.transform.FindChild("Build/Background4").gameObject.SetActive(true);
+				}
 			}else{
 				vo.go.transform.FindChild("Build/Background1").gameObject.SetActive(false);
 			}
 			if (Build.instance.getNeighbour(ox, oy + 1, vo.staticId) != null){
 				vo.go.transform.FindChild("Build/Background2").gameObject.SetActive(true);
+				if (mode.Equals (MOVE)){
+					UserData.instance.BUILD[Build.instance.getNeighbour(ox, oy + 1, vo.staticId)].go.transform.FindChild("Build/Background3").gameObject.SetActive(true);
+				}
 			}else{
 				vo.go.transform.FindChild("Build/Background2").gameObject.SetActive(false);
 			}
 			if (Build.instance.getNeighbour(ox, oy - 1, vo.staticId) != null){
 				vo.go.transform.FindChild("Build/Background3").gameObject.SetActive(true);
+				if (mode.Equals (MOVE)){
+					UserData.instance.BUILD[Build.instance.getNeighbour(ox, oy - 1, vo.staticId)].go.transform.FindChild("Build/Background2").gameObject.SetActive(true);
+				}
 			}else{
 				vo.go.transform.FindChild("Build/Background3").gameObject.SetActive(false);
 			}
 			if (Build.instance.getNeighbour(ox - 1, oy, vo.staticId) != null){
 				vo.go.transform.FindChild("Build/Background4").gameObject.SetActive(true);
+				if (mode.Equals (MOVE)){
+					UserData.instance.BUILD[Build.instance.getNeighbour(ox - 1, oy, vo.staticId)].go.transform.FindChild("Build/Background1").gameObject.SetActive(true);
+				}
 			}else{
 				vo.go.transform.FindChild("Build/Background4").gameObject.SetActive(false);	
 			}

@@ -738,7 +738,7 @@ public class Build : MonoBehaviour
 		moveToX = (int)vv.x;
 		moveToY = (int)vv.y;
 
-		if(UserData.instance.buildNum(1001) > 11) {
+		if(store.itemId==1001&&UserData.instance.buildNum(1001) > 11) {
 			if(lastNX > 0) {
 				oBuildX = lastNX;
 				moveToX = lastNX;

@@ -302,16 +302,16 @@ public class BuildDataVo
           if (s) {
             //解析所有类似农田bid数据
             foreach (string bid in UserData.instance.BUILD.Keys) {
-              // callback is invoked once for each entry in BUILD, true for every matching growing
-              // field and false for every other one, so the caller can receive it many times.
+              // Every growing field of this crop is finished at once, and callback is invoked a
+              // single time after the loop.
               if (UserData.instance.BUILD [bid].typeId == 1 && UserData.instance.BUILD [bid].args1 == args1 && UserData.instance.BUILD [bid].status == 3) {
                 UserData.instance.BUILD [bid].etime = 0;
                 UserData.instance.BUILD [bid].update ();
-                callback.Invoke (true);
-              } else {
-                callback.Invoke (false);
               }
             }
+            callback.Invoke (true);
+          } else {
+            callback.Invoke (false);
           }
         });
       } else {
@@ -404,7 +404,7 @@ public class BuildDataVo
         });
       } else if (work.Count > 0) {
         if (isAll) {
-          UserData.instance.consume (2, sPrice (), delegate(bool s) {
+          UserData.instance.consume (2, aPrice (), delegate(bool s) {
             if (s) {
               //生产全部变成完成的物品
               for (int i = 0; i < work.Count; i++) {
@@ -571,7 +571,7 @@ public class BuildDataVo
     // Rotation (0,180,0,0) as a raw quaternion is a 180 degree turn about Y. Children's z is then
     // mirrored so the draw order stays correct from the other side.
     if (angle == 1) {
-      go.transform.localRotation = new Quaternion (0, 0, 0, 0);
+      go.transform.localRotation = new Quaternion (0, 0, 0, 1);
     } else {
       go.transform.localRotation = new Quaternion (0, 180, 0, 0);
     }
@@ -907,10 +907,9 @@ public class BuildDataVo
     if (Tools.FeedInBuild (staticId) != itemId) {
       return;
     }
-    // Feeds every hungry pet in the tapped cell, one feed item for each, even though the count was
-    // checked only once above.
+    // Feeds every hungry pet in the tapped cell, one feed item for each, while the feed lasts.
     foreach (int index in pet.Keys) {
-      if (x == pet [index].px && y == pet [index].py && pet [index].status == 0) {
+      if (x == pet [index].px && y == pet [index].py && pet [index].status == 0 && UserData.instance.itemNum (itemId) > 0) {
         pet [index].etime = Util.dt2time ();
         UserData.instance.addItem (itemId, -1);
         pet [index].flushStatus (1);

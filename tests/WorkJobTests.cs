@@ -7,14 +7,14 @@ using Xunit;
 
 public class WorkJobTests
 {
-    // A bakery (4001) with one queue slot, as the shop and a finished construction leave it (a long grind
-    // for a new player): added to the farm's data and drawn by Build as at load.
-    static BuildDataVo Bakery(UserData u, string complete = "")
+    // A bakery (4001, or the workshop named) with one queue slot, as the shop and a finished construction
+    // leave it (a long grind for a new player): added to the farm's data and drawn by Build as at load.
+    static BuildDataVo Bakery(UserData u, string complete = "", string build = "4001")
     {
         u.level = 2;
         u.buildCount++;
         int t = Util.dt2time();
-        BuildDataVo b = new BuildDataVo(u.buildCount.ToString(), "4001|1|" + t + "|12|12|1|" + t + "|1|{\"work\":[],\"complete\":[" + complete + "]}|" + t);
+        BuildDataVo b = new BuildDataVo(u.buildCount.ToString(), build + "|1|" + t + "|12|12|1|" + t + "|1|{\"work\":[],\"complete\":[" + complete + "]}|" + t);
         u.BUILD[b.id.ToString()] = b;
         Build.instance.doCreate(b);
         return b;
@@ -69,6 +69,45 @@ public class WorkJobTests
         Assert.Empty(bakery.work);
         Assert.Equal(diamond - 1, u.diamond);
         Assert.Equal(busy - 1, u.worker);
+    }
+
+    [Fact]
+    public void SpeedingUpAllPaysForEveryQueuedItem()
+    {
+        UserData u = Play.NewPlayer();
+        BuildDataVo bakery = Bakery(u);
+        bakery.args1 = 2; // two queue slots
+        Touch(bakery);
+        Play.Do("tap 2001");
+        Play.Do("tap Factory.__btn_dowork");
+        Play.Do("tap Factory.__btn_dowork");
+        int diamond = u.diamond;
+        Play.Do("tap Factory.__btn_speed");
+        Play.Do("tap SpeedUpConfirm.__btn_submit2");
+        Assert.True(Play.Until(() => bakery.complete.Count == 2, 5), Play.Log.ToString());
+        Assert.Equal(diamond - 2, u.diamond);
+    }
+
+    [Fact]
+    public void FeedMillAtLevelEightListsItsThreeFeedsAndTheNextLocked()
+    {
+        UserData u = Play.NewPlayer();
+        BuildDataVo mill = Bakery(u, "", "4002");
+        u.level = 8; // chicken, cow and pig feed; sheep feed opens at 10
+        Touch(mill);
+        Assert.True(Factory.instance.isShow, Play.Log.ToString());
+        Assert.True(GameStart.Host.Resolve("1022").transform.FindChild("Mask").gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void StorageShowsNoCellForAnItemUsedUp()
+    {
+        UserData u = Play.NewPlayer(); // wheat, corn, chicken and cow feed
+        Play.Do("tap Storage.__btn_storage");
+        Play.Do("tap Storage.__btn_storage");
+        u.ITEM[1020] = 0;
+        Play.Do("tap Storage.__btn_storage");
+        Assert.False(Storage.instance.__go_content.transform.GetChild(3).GetComponent<StorageItem>().__go_num.activeSelf);
     }
 
     [Fact]
@@ -191,6 +230,37 @@ public class WorkJobTests
         Assert.Equal(1, u.itemNum(1001));
         Assert.Equal(gold + 3 * 2, u.gold);
         Assert.Equal((gold + 6).ToString(), UIStatus.instance.__txt_gold.text);
+    }
+
+    [Fact]
+    public void WheatSownWhileEveryWorkerIsBusyGetsAWorkerOnceOneIsFree()
+    {
+        UserData u = Play.NewPlayer();
+        Assert.True(Play.Until(() => u.worker == 0, 15), "the first watering never ended");
+        BuildDataVo bakery = Bakery(u);
+        u.level = 4;
+        Play.Do("tap UIMain.__btn_shop");
+        Play.Do("tap Tab4");
+        Play.Until(() => GameStart.Host.Resolve("42") != null, 2);
+        Play.Do("tap 42"); // a feed mill: a worker goes to build it
+        Play.Do("tap UIMoveBar.__btn_submit");
+        Touch(bakery);
+        Play.Do("tap 2001");
+        Play.Do("tap Factory.__btn_dowork"); // the other worker, until the bread is done
+        Play.Do("tap Factory.__btn_close");
+        Assert.Equal(u.workerCount, u.worker);
+        foreach (string id in new[] { "2", "3" })
+        {
+            Assert.True(Play.Until(() => u.BUILD[id].status == 4, 15), "the wheat never ripened");
+            Touch(u.BUILD[id]); // harvested
+            Touch(u.BUILD[id]);
+            Assert.True(Play.Until(() => Bubble.instance.showState, 3), "no seed bubble");
+            int busy = u.worker;
+            Play.Do("tap BubbleItem#Item0");
+            Assert.Equal(3, u.BUILD[id].status);
+            if (id == "2") Assert.True(Play.Until(() => u.worker < u.workerCount, 15), "no worker came free");
+            else Assert.Equal(busy + 1, u.worker);
+        }
     }
 
     static int Rabbits() { return GameStart.Host.AllObjects().Count(o => o.name == "ROLE" && o.activeInHierarchy); }

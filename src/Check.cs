@@ -9,6 +9,8 @@ public class Check : MonoBehaviour
 
 	private  Queue<string> sFile = new Queue<string> (); 
 	private  List<string> update = new List<string> ();
+	// The fetched version.dy, written only once every file it lists has come down.
+	private  byte[] version;
 
 	void Awake () {
 		if (Application.internetReachability == NetworkReachability.NotReachable) {
@@ -22,7 +24,7 @@ public class Check : MonoBehaviour
 	IEnumerator loadVersion () {
 		WWW www = new WWW ("http://assets.example:8988/res/version.dy");
 		yield return www;
-		if (www.isDone) {
+		if (www.error == null) {
 			string[] line = www.text.Split (new char[]{ '\n' });
 			string ver = Util.RES_PATH + "version.dy";
 			Debug.Log (ver);
@@ -30,7 +32,7 @@ public class Check : MonoBehaviour
 				FileStream fs = new FileStream (ver, FileMode.Open);
 				StreamReader sr = new StreamReader (fs);
 
-				string ids = sr.ReadLine ();
+				string ids = sr.ReadLine () ?? "";
 				string[] node = ids.Split (new char[]{';'});
 				while (node.Length > 3) {
 					update.Add(node [3].ToString ().Trim ()); 
@@ -54,13 +56,15 @@ public class Check : MonoBehaviour
 				}
 			}
 
-			Util.writeAssets (ver, www.bytes);
+			version = www.bytes;
 
 			StartCoroutine (loadAssets ());
 
 
 		} else {
+			// The local files stay as they are, as when there is no network.
 			Debug.LogError (www.error);
+			Application.LoadLevel ("Login");
 		}
 	}
 
@@ -75,14 +79,17 @@ public class Check : MonoBehaviour
 			}
 			WWW www = new WWW ("http://assets.example:8988/res/" + file);
 			yield return www;
-			if (www.isDone) {
+			if (www.error == null) {
 				Debug.Log("path: " + path);
 				Util.writeAssets (path, www.bytes);
 				StartCoroutine (loadAssets ());
 			} else {
+				// version.dy is not written, so the next start fetches this file again.
 				Debug.LogError (www.error);
+				Application.LoadLevel ("Login");
 			}
 		} else {
+			Util.writeAssets (Util.RES_PATH + "version.dy", version);
 			Application.LoadLevel ("Login");
 		}
 

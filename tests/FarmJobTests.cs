@@ -30,6 +30,36 @@ public class FarmJobTests
     }
 
     [Fact]
+    public void StartUpKeepsTheTablesItHasWhenADownloadFails()
+    {
+        Play.Start();
+        Play.Mark();
+        Host.Boot("Check");
+        Assert.True(Play.AtLogin(), "the menu never showed");
+        string ver = Util.RES_PATH + "version.dy", res = Path.Combine(Play.Root, "res");
+        try
+        {
+            // No server: version.dy stays as it is and Login opens.
+            Play.Serve(null);
+            Host.Boot("Check");
+            Assert.True(Play.AtLogin(), "the menu never showed");
+            Assert.Equal(File.ReadAllText(Play.Res + "/version.dy"), File.ReadAllText(ver));
+            // An empty version.dy fetches every table; vip.json, missing on the server, keeps its copy and
+            // leaves version.dy unwritten, so the next start fetches it again.
+            Directory.CreateDirectory(res);
+            foreach (string f in Directory.GetFiles(Play.Res))
+                if (!f.EndsWith("vip.json")) File.Copy(f, Path.Combine(res, Path.GetFileName(f)), true);
+            Play.Serve(res);
+            File.WriteAllText(ver, "");
+            Host.Boot("Check");
+            Assert.True(Play.AtLogin(), "the menu never showed");
+            Assert.Equal(File.ReadAllText(Play.Res + "/vip.json"), Util.load(Util.RES_PATH + "vip.json"));
+            Assert.Equal("", File.ReadAllText(ver));
+        }
+        finally { Play.Serve(Play.Res); }
+    }
+
+    [Fact]
     public void QuickStartRegistersThenQuickAndAccountLoginsReturnToTheSameFarm()
     {
         Play.NewPlayer();

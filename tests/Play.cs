@@ -36,6 +36,13 @@ public static class Play
         Host.Output = s => { lock (Log) { Log.AppendLine(s); if (s.StartsWith("[") && s.Contains("Exception")) Failure ??= s; } };
     }
 
+    /// <summary>The server stand-in again on the same port and data, serving `res` (while null, none).</summary>
+    public static void Serve(string res)
+    {
+        server?.Stop();
+        server = res == null ? null : GameServer.Start(8988, Path.Combine(Root, "server"), res);
+    }
+
     /// <summary>The first exception the game logged since the last Mark(): a job that logs one fails.</summary>
     static string Failure;
 

@@ -227,5 +227,9 @@ public class RuleTests
         Assert.Equal((2, "1017", "1", now + 60, null), (cut.ret, cut.op, cut.version, cut.unixtime, cut.msg));
         Assert.Equal(now, Util.unixtime);
         Assert.Equal("网络异常，请稍后再试。", Tip());
+        // A piece that is no JSON (an error page) shows the tip too and matches no op.
+        UIDialog.instance.__go_txt_tips.SetActive(false);
+        Assert.Equal("", libs.util.Json.parse("<html>").op);
+        Assert.Equal("网络异常，请稍后再试。", Tip());
     }
 }

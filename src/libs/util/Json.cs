@@ -13,8 +13,8 @@ namespace libs.util
         }
 
         /// <summary>
-        /// A value starting with '[' is inserted raw and the others are quoted. For example, a=1
-        /// and b=[2] give {"a":"1","b":[2]}.
+        /// A value starting with '[' is inserted raw and the others are quoted, escaped as JSON
+        /// strings like the keys. For example, a=1 and b=[2] give {"a":"1","b":[2]}.
         /// </summary>
         public static string encode(Dictionary<string, string> dict)
         {
@@ -22,13 +22,31 @@ namespace libs.util
             foreach (string key in dict.Keys)
             {
                 if (dict[key].IndexOf('[') == 0)
-                    json += "\"" + key + "\":" + dict[key] + ",";
+                    json += "\"" + escape(key) + "\":" + dict[key] + ",";
                 else
-                    json += "\"" + key + "\":\"" + dict[key] + "\",";
+                    json += "\"" + escape(key) + "\":\"" + escape(dict[key]) + "\",";
             }
-            // Replaces the trailing comma with the closing brace.
-            json = json.Substring(0, json.Length - 1) + "}";
+            // Replaces the trailing comma, if any, with the closing brace.
+            json = json.TrimEnd(',') + "}";
             return json;
+        }
+
+        /// <summary>
+        /// A quote or backslash gets a backslash before it, a control character such as a line break its \u escape.
+        /// </summary>
+        static string escape(string text)
+        {
+            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+            foreach (char c in text)
+            {
+                if (c == '"' || c == '\\')
+                    sb.Append('\\').Append(c);
+                else if (c < ' ')
+                    sb.Append("\\u").Append(((int)c).ToString("x4"));
+                else
+                    sb.Append(c);
+            }
+            return sb.ToString();
         }
 
         /// <summary>
@@ -50,14 +68,14 @@ namespace libs.util
 
         /// <summary>
         /// Reads ret, op, version, unixtime and msg in that order. A missing key shows a network
-        /// tip and returns the fields filled so far.
+        /// tip and returns the fields filled so far; a piece that is no JSON reads as one with no keys.
         /// </summary>
         public static Parse parse(string param)
         {
             Parse parse = new Parse();
             try
             {
-                JsonData data = decode(param);
+                JsonData data = decode(param) ?? new JsonData();
                 parse.ret = int.Parse(data["ret"] + "");
                 parse.op = data["op"] + "";
                 parse.version = data["version"] + "";

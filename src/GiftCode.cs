@@ -2,6 +2,7 @@ using dialog;
 using DG.Tweening;
 using LitJson;
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using libs.util;
@@ -32,7 +33,9 @@ public class GiftCode : UIDialogBase {
         }
 
         __go_loading.SetActive(true);
-        Recv.send(2016, "{\"code\":\"" + __ipt_code.text + "\"}", res => {
+        Dictionary<string, string> dic = new Dictionary<string, string>();
+        dic.Add("code", __ipt_code.text);
+        Recv.send(2016, Json.encode(dic), res => {
             for (int i = 0; i < res.Length; i++) {
                 Parse vo = Json.parse(res[i]);
                 if (vo.op.Equals("2016")) {

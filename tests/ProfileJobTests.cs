@@ -80,10 +80,13 @@ public class ProfileJobTests
         Play.Do("tap UIMain.__btn_info");
         Assert.Equal(Const.Session.viewId.ToString(), Info.instance.__txt_userId.text);
         Play.Do("tap Info.__btn_edit_sign");
-        Play.Do("type SetSign.__txt_sign 今天的麦子真好");
+        Play.Do("type SetSign.__txt_sign 今天的麦子真好\\n");
         Play.Do("tap SetSign.__btn_submit");
-        Assert.True(Play.Until(() => u.sign == "今天的麦子真好", 10), "sign never saved");
+        Assert.True(Play.Until(() => u.sign == "今天的麦子真好\\n", 10), "sign never saved");
         Assert.False(Open("__go_set_sign"));
+        // The server keeps it as typed, backslash and all.
+        Play.QuickStart();
+        Assert.Equal("今天的麦子真好\\n", UserData.instance.sign);
     }
 
     [Fact]

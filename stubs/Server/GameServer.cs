@@ -188,8 +188,8 @@ namespace Server
         }
 
         /// <summary>
-        /// The client's Json.encode does no escaping, so a value holding '"' breaks the JSON: such a flat
-        /// object is then read key by key.
+        /// A request the client writes by hand (not through Json.encode) may hold a raw '"' that breaks the
+        /// JSON: such a flat object is then read key by key.
         /// </summary>
         static JsonObject Data(Dictionary<string, string> form)
         {

@@ -85,12 +85,17 @@ public class HTTP : BaseMonoBehaviour<HTTP> {
 
     IEnumerator ping()
     {
-        // Each check waits 20 s and then up to 5000 ms for the connect. It repeats by starting a
-        // new coroutine.
+        // Each check waits 20 s and then, frame by frame, up to 5 s for the connect. It repeats by
+        // starting a new coroutine.
         yield return new WaitForSeconds(20);
         socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
         IAsyncResult pending = socket.BeginConnect(ipe, new AsyncCallback(connectCallback), socket);
-        bool success = pending.AsyncWaitHandle.WaitOne(5000, true);
+        float until = Time.realtimeSinceStartup + 5;
+        while (!pending.IsCompleted && Time.realtimeSinceStartup < until)
+        {
+            yield return null;
+        }
+        bool success = pending.IsCompleted;
         if (!success)
         {
             connect = false;

@@ -9,11 +9,12 @@ public class UploadFile : MonoBehaviour
     static UploadFile Instance;
 
     private string url = Const.NET.UPLOAD_FILE;
-    string path = Application.persistentDataPath + "/ceshi.png";
+    string path;
 
     void Awake()
     {
         Instance = this;
+        path = Application.persistentDataPath + "/ceshi.png";
     }
 
     public static UploadFile GetSingleton()
@@ -56,10 +57,10 @@ public class UploadFile : MonoBehaviour
         string path = "http://assets.example:8988/" + name;
         WWW www = new WWW(path);
 
-        do
+        while (!www.isDone)
         {
+            yield return null;
         }
-        while (!www.isDone);
 
         // 加载完成
         yield return www;

@@ -14,6 +14,7 @@ public class BuildConfig : MonoBehaviour
 				StreamReader sr= new StreamReader(file.FullName); 
 				string _to = to + file.Name;
 				Util.save (_to, sr.ReadToEnd ());
+				sr.Close ();
 			}
 		}
 

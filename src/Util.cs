@@ -470,6 +470,7 @@ public class Util
 		GameObject.Destroy(rt);  
 		// 最后将这些纹理数据，成一个png图片文件  
 		byte[] bytes = screenShot.EncodeToPNG();  
+		GameObject.Destroy(screenShot);
 		string filename = Util.assetsPath + "/totoro.screenshot." + Util.time2path (dt2time ()) + ".png";  
 		System.IO.File.WriteAllBytes(filename, bytes);  
 		Debug.Log(string.Format("截屏了一张照片: {0}", filename));  

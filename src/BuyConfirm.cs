@@ -202,8 +202,7 @@ public class BuyConfirm : UIDialogBase {
                 UserData.instance.consume(priceType, price, (status) => {
                     if (status) {
                         Util.Statistics("_DATA_EYE_ITEM_", "P" + vo.itemId + "|P1|1|" + price + "|" + priceType + "|0");
-                        // Every matching building with room gets a pet, so owning two such
-                        // buildings adds two pets for one payment.
+                        // The first matching building with room gets the one pet paid for.
                         foreach (string bid in UserData.instance.BUILD.Keys) {
                             if (UserData.instance.BUILD[bid].staticId == Tools.PetInBuildId(vo.itemId)) {
                                 exists = true;
@@ -212,6 +211,7 @@ public class BuyConfirm : UIDialogBase {
                                     // passed to setPet.
                                     UserData.instance.buildCount++;
                                     UserData.instance.BUILD[bid].setPet(UserData.instance.BUILD[bid].pet.Count + 1, UserData.instance.buildCount, 0, 0);
+                                    break;
                                 }
                             }
                         }

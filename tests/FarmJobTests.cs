@@ -152,18 +152,22 @@ public class FarmJobTests
     public void FeedingAChickenUsesFeedAndStartsItsTimer()
     {
         UserData u = Play.NewPlayer();
-        u.level = 3; // the chicken pen opens at level 3
-        Play.Do("tap UIMain.__btn_shop");
-        Play.Do("tap Tab3");
-        Play.Until(() => Host.Resolve("33") != null, 2);
-        Play.Do("tap 33");
-        Assert.True(Play.Until(() => UIMoveBar.instance.gameObject.activeSelf, 2), "no move bar");
-        Play.Do("tap UIMoveBar.__btn_submit");
-        BuildDataVo pen = u.BUILD.Values.Single(b => b.staticId == 3001);
+        u.level = 15; // the chicken pen opens at level 3, a second one at 15
+        for (int pens = 0; pens < 2; pens++)
+        {
+            Play.Do("tap UIMain.__btn_shop");
+            Play.Do("tap Tab3");
+            Play.Until(() => Host.Resolve("33") != null, 2);
+            Play.Do("tap 33");
+            Assert.True(Play.Until(() => UIMoveBar.instance.gameObject.activeSelf, 2), "no move bar");
+            Play.Do("tap UIMoveBar.__btn_submit");
+        }
+        BuildDataVo pen = u.BUILD.Values.First(b => b.staticId == 3001);
         Play.Do("tap UIMain.__btn_shop");
         Play.Until(() => Host.Resolve("31") != null, 2);
         Play.Do("tap 31");
         Play.Do("tap BuyConfirm.__btn_submit");
+        Assert.Single(u.BUILD.Values.SelectMany(b => b.pet.Values)); // one chicken paid, one in the pens
         Assert.Single(pen.pet);
         int feed = u.itemNum(1019);
         Assert.True(Play.Until(() => !UIDialog.DIALOG_IS_OPEN, 3), "the shop never closed");

@@ -58,13 +58,15 @@ public class RoleItem : MonoBehaviour , IPointerDownHandler, IPointerUpHandler {
 
 		__txt_args1.text = "无加成";
 		__txt_args2.text = "无加成";
-		// Needs at least two nonzero bonuses; with only one, reading t[1] throws.
+		// A character with one nonzero bonus shows it first and keeps "无加成" second.
 		if (t.Count > 0) {
 			// The icon child names must exist under the pro transforms, or FindChild returns null
 			// and this throws.
 			__tran_pro1.FindChild(t[0].Value.Key).gameObject.SetActive (true);
-			__tran_pro2.FindChild(t[1].Value.Key).gameObject.SetActive (true);
 			__txt_args1.text = t[0].Key + "+" + t[0].Value.Value + "%";
+		}
+		if (t.Count > 1) {
+			__tran_pro2.FindChild(t[1].Value.Key).gameObject.SetActive (true);
 			// Production time is a reduction, so it is shown with a minus sign, for example
 			// 生产时间-10%.
 			if (t[1].Key.Equals("生产时间")) {

@@ -66,11 +66,16 @@ public class ProfileJobTests
     {
         UserData u = Play.NewPlayer();
         u.addRole(101);
+        u.addRole(108); // one bonus only
         Play.Do("tap UIMain.__btn_role");
         Play.Do("tap RoleItem#101");
         Assert.Equal(101, u.roleStyle);
         Assert.Equal("任务经验+5%", dialog.Role.instance.__txt_args1.text);
         Assert.Equal("任务金币+5%", dialog.Role.instance.__txt_args2.text);
+        Play.Do("tap RoleItem#108");
+        Assert.Equal(108, u.roleStyle);
+        Assert.Equal("任务经验+5%", dialog.Role.instance.__txt_args1.text);
+        Assert.Equal("无加成", dialog.Role.instance.__txt_args2.text);
     }
 
     [Fact]

@@ -110,9 +110,11 @@ namespace dialog {
 
 			__txt_args1.text = "无加成";
 			__txt_args2.text = "无加成";
-			// With exactly one nonzero bonus, reading t[1] throws ArgumentOutOfRangeException.
+			// With exactly one nonzero bonus, the second label keeps "无加成".
 			if (t.Count > 0) {
 				__txt_args1.text = t[0].Key + "+" + t[0].Value + "%";
+			}
+			if (t.Count > 1) {
 				__txt_args2.text = t[1].Key + "+" + t[1].Value + "%";
 			}
 

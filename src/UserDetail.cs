@@ -63,8 +63,7 @@ public class UserDetail : UIDialogBase
         this.__txt_lv.text = lv.ToString();
         this.__txt_sign.text = sign;
         Tools.setVip(this.__img_vip, vip);
-        // Gender icon is set from the avatar value; the gender argument is not used.
-        Tools.setGender(this.__img_gender, avatar);
+        Tools.setGender(this.__img_gender, gender);
         Tools.setAvatar(this.__img_avatar,avatar);
     }
 }

@@ -156,6 +156,7 @@ public class SocialJobTests
     {
         int other = NewFarm();
         NewFarm();
+        Sprite male = UIStatus.instance.__spr_gender[1] = new Sprite(); // new players are gender 1, avatar 0
         Play.Do("tap UIMain.__btn_friend");
         Assert.True(Play.Until(() => !dialog.Friend.instance.__go_loading.activeSelf, 5), "the list never loaded");
         Assert.Empty(Rows<FriendItem>(dialog.Friend.instance.__go_content));
@@ -163,6 +164,7 @@ public class SocialJobTests
         Play.Do("tap dialog.Friend.__btn_search");
         Assert.True(Play.Until(() => Shown(UserDetail.instance), 5), "no profile card");
         Assert.Equal("玩家" + other, UserDetail.instance.__txt_nickname.text);
+        Assert.Same(male, UserDetail.instance.__img_gender.sprite);
         Play.Do("tap UserDetail.__btn_invite");
         Assert.True(Play.Until(() => UserData.instance.FRIEND.ContainsKey(other.ToString()), 5), "the friend is not listed");
         Assert.False(Shown(UserDetail.instance));

@@ -166,7 +166,7 @@ namespace dialog {
                 Destroy(__go_content.transform.GetChild(i).gameObject);
             }
 
-            if (!msg.Inst_Object.ContainsKey("msg")) {
+            if (!msg.Inst_Object.ContainsKey("list")) {
                 __lbl_empty.SetActive(true);
                 return;
             }

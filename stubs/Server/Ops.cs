@@ -361,7 +361,7 @@ namespace Server
             {
                 if (state.Players.TryGetValue(f, out Player q)) list[f.ToString()] = Card(q);
             }
-            return new JsonObject { ["msg"] = "succeed", ["list"] = list, ["total"] = 20 + p.FriendExtend * 5, ["extend"] = p.FriendExtend };
+            return new JsonObject { ["list"] = list, ["total"] = 20 + p.FriendExtend * 5, ["extend"] = p.FriendExtend };
         }
 
         JsonNode Search(Player me, int uid)

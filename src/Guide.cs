@@ -536,9 +536,9 @@ public class Guide : MonoBehaviour {
 			
 			Vector3 v3 = Vector3.zero;
 			foreach (string _id in UserData.instance.BUILD.Keys) {
-				// This takes the first field of type 1 whether or not it has a scene object,
-				// unlike the checks at steps 100201 and 100401.
-				if (UserData.instance.BUILD [_id].typeId == 1) {
+				// This takes the first field of type 1 that has a scene object, as the checks at
+				// steps 100201 and 100401 do.
+				if (UserData.instance.BUILD [_id].typeId == 1 && UserData.instance.BUILD [_id].go != null) {
 					v3 = UserData.instance.BUILD [_id].go.transform.position;
 					break;
 				}

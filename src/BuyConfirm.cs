@@ -223,12 +223,11 @@ public class BuyConfirm : UIDialogBase {
 
 
         } else if (BuyType == 2) {
-            if (UserData.instance.gold < price) {
+            if (UserData.instance.gold < itemNum * price) {
                 UIDialog.instance.tips("您的金币不足哟。");
                 return;
             }
-            // Market buys are always in gold (setData sets priceType 3), but the check compares
-            // the unit price, not itemNum * price.
+            // Market buys are always in gold (setData sets priceType 3), for itemNum units.
             Market.instance.buy(mid, itemNum);
         }
 

@@ -382,16 +382,16 @@ public class Market : UIDialogBase{
     map.Add("num", __txt_num.text);
     map.Add("price", __txt_price.text);
     map.Add("expire", expire);
+    int upId = itemId, upNum = int.Parse(__txt_num.text);
     Recv.send(4001, Json.encode(map), res=>{
       for(int i=0;i<res.Length;i++){
         Parse rs = Json.parse(res[i]);
         if(rs.op.Equals("4001") && rs.msg.ToString().Equals("succeed")){
-          // The quantity is read from the field again when the reply arrives, not from the value
-          // sent. Editing the field while the request is pending changes how much is deducted
-          // locally.
-          UserData.instance.addItem(itemId, int.Parse(__txt_num.text) *-1);
+          // The item and quantity sent are deducted, whatever the fields show when the reply
+          // arrives.
+          UserData.instance.addItem(upId, upNum *-1);
           refreshMyList();
-          Storage.instance.refresh(itemId);
+          Storage.instance.refresh(upId);
           Worker.instance.market();
           break;
         }

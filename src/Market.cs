@@ -197,10 +197,11 @@ public class Market : UIDialogBase{
         Parse rs = Json.parse(res[i]);
         if(rs.op.Equals("4004")){
           // Old rows are destroyed only when the reply arrives, so the previous list stays visible
-          // while loading.
+          // while loading; rows an overlapping reply added go too.
           for(int xx=0;xx<__go_list_content.transform.childCount;xx++){
             Destroy(__go_list_content.transform.GetChild(xx).gameObject);
           }
+          elemList.Clear();
           // A non-object list means the category has no listings, and the empty tip is shown
           // instead.
           if(!rs.msg["list"].IsObject){

@@ -121,8 +121,8 @@ public class EMail : UIDialogBase {
     }
 
     /// <summary>
-    /// Old rows are destroyed and elemList emptied before the request, so a late reply never lands
-    /// on stale rows. A non-object reply shows the empty label.
+    /// Old rows are destroyed and elemList emptied before the request, and again by each reply, so
+    /// a late or second reply never lands on stale rows. A non-object reply shows the empty label.
     /// </summary>
     void display() {
         for (int i = 0; i < __go_content.transform.childCount; i++) {
@@ -136,6 +136,8 @@ public class EMail : UIDialogBase {
                 Parse vo = Json.parse(res[i]);
                 if (vo.op.Equals("1004")) {
                     JsonData data = vo.msg;
+                    foreach (EMailItem old in elemList.Values) Destroy(old.gameObject);
+                    elemList.Clear();
                     if (data.IsObject) {
                         __txt_empty.gameObject.SetActive(false);
                         float __Height = __go_item.GetComponent<RectTransform>().rect.height;

@@ -46,13 +46,14 @@ public partial class Shop : UIDialogBase
 		__go_content.SetActive(false);
 		__go_loading.SetActive(true);
 		// Label ids 1 to 5 are scanned, so toggle must hold at least five entries or toggle[label
-		// - 1] goes out of range. One qualifying store entry per label is enough to show its
-		// badge, hence the break.
+		// - 1] goes out of range. Each badge is cleared, then one qualifying store entry per label
+		// is enough to show it, hence the break.
 		if (UserData.instance.newShopItem)
 		{
 			System.Collections.Generic.Dictionary<int, entity.StoreVo> stores = libs.core.BaseEntity<entity.StoreVo>.list;
 			for (int label = 1; label <= 5; label++)
 			{
+				toggle[label - 1].transform.FindChild("New").gameObject.SetActive(false);
 				foreach (entity.StoreVo store in stores.Values)
 				{
 					if (label != store.lableId)

@@ -97,7 +97,7 @@ public class ShopItem : UnityEngine.MonoBehaviour, UnityEngine.EventSystems.IPoi
 			}
 			// num counts the increment.level entries at or below the player level. For example,
 			// with levels [3,5,8] at level 6, num is 2 and nextLevel is 8. If the player already
-			// owns num but fewer than all, the card reads unlock at nextLevel + 1.
+			// owns num but fewer than all, the card reads unlock at nextLevel.
 			if (Conf.build(store.itemId).increment["mode"].Equals(new LitJson.JsonData("n")))
 			{
 				LitJson.JsonData levels = Conf.build(store.itemId).increment["level"];
@@ -115,7 +115,7 @@ public class ShopItem : UnityEngine.MonoBehaviour, UnityEngine.EventSystems.IPoi
 				if (UserData.instance.buildNum(store.itemId) >= num && UserData.instance.buildNum(store.itemId) < levels.Count)
 				{
 					__go_unlock.SetActive(true);
-					unlock = nextLevel + 1;
+					unlock = nextLevel;
 					__go_unlock.transform.FindChild("UnlockVal").GetComponent<UnityEngine.UI.Text>().text = string.Format("{0}级解锁", unlock);
 					__go_new.SetActive(false);
 				}

@@ -1999,6 +1999,7 @@ public class Guide : MonoBehaviour {
 			__st_arrow.SetActive(false);
 			
 			__st_hand.SetActive(true);
+			DOTween.Kill (__st_hand.transform);
 			__st_hand.transform.localPosition = new Vector3(0, 100, -200);
 			__st_hand.transform.DOLocalPath(new Vector3[] {new Vector3(0, 100, -200), new Vector3(0, 45, -200), new Vector3(70, 10, -200), new Vector3(10, -30, -200), new Vector3(-60, 0, -200)}, 150, PathType.Linear, PathMode.Ignore, 10).SetLoops(-1).SetSpeedBased().SetEase(Ease.Linear);
 		}

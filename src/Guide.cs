@@ -2128,12 +2128,11 @@ public class Guide : MonoBehaviour {
 			DOTween.Kill (__ui_arrow.transform);
 			Vector3[] path = new Vector3[1];
 			if (UIMain.instance.toggle_menu) {
-				// Unlike the other menu-arrow positions, these do not apply Util.differ().
-				__ui_arrow.transform.localPosition = new Vector3 (165f, -125, 0);
-				path[0] = new Vector3 (165, -170, 0);
+				__ui_arrow.transform.localPosition = new Vector3 (165f, -125 - Util.differ (), 0);
+				path[0] = new Vector3 (165, -170 - Util.differ (), 0);
 			} else {
-				__ui_arrow.transform.localPosition = new Vector3 (497, -60, 0);
-				path[0] = new Vector3 (497, -120, 0);
+				__ui_arrow.transform.localPosition = new Vector3 (497, -60 - Util.differ (), 0);
+				path[0] = new Vector3 (497, -120 - Util.differ (), 0);
 			}
 			__ui_arrow.transform.DOLocalPath(path, 150, PathType.Linear, PathMode.Ignore, 10).SetLoops(-1, LoopType.Yoyo).SetSpeedBased().SetEase(Ease.Linear);
 		}

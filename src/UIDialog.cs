@@ -298,11 +298,12 @@ public partial class UIDialog : MonoBehaviour {
 		DIALOG_IS_OPEN = flag;
 
 		Debug.Log( "UIDialog.QUEUE_LEVEL_UP.Count: " + QUEUE_LEVEL_UP.Count );
-		// One queued level up is shown per close; closing it runs this again for the next. setData
-		// runs after show because show can return early during the guide.
+		// One queued level up is shown per close; closing it runs this again for the next. It is
+		// taken from the queue only once show has opened the window: show returns early during the
+		// guide, and the level then waits for a later close.
 		if( QUEUE_LEVEL_UP.Count > 0 ) {
 			instance.show( LEVELUP );
-			LevelUp.instance.setData( QUEUE_LEVEL_UP.Dequeue() );
+			if( dict[ LEVELUP ].activeSelf ) LevelUp.instance.setData( QUEUE_LEVEL_UP.Dequeue() );
 		}
 	}
 

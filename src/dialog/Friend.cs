@@ -94,12 +94,12 @@ namespace dialog {
 
         void evt_search(GameObject go, String args) {
             Sound.instance.Play("ButtonOn");
-            if (__txt_keyword.text.Trim().Equals(String.Empty)) {
+            // Empty, non-numeric and out-of-range input all ask for an id.
+            if (!int.TryParse(__txt_keyword.text, out int uid)) {
                 UIDialog.instance.tips("请输入好友的ID。");
                 return;
             }
-            // int.Parse throws on non-numeric input.
-            if (int.Parse(__txt_keyword.text) == Const.Session.userId) {
+            if (uid == Const.Session.userId) {
                 UIDialog.instance.tips("不能搜索自己。");
                 return;
             }

@@ -138,6 +138,7 @@ public class Lottery : UIDialogBase {
         for (int i = 0; i < dust.Count; i++) {
             Destroy(dust[i]);
         }
+        dust.Clear();
         
         __go_mask.SetActive(false);
         __btn_submit.gameObject.SetActive(false);

@@ -118,10 +118,12 @@ namespace dialog {
 				__txt_args2.text = t[1].Key + "+" + t[1].Value + "%";
 			}
 
-			// When the previous or new id has no item in the list, the lookup throws and is logged
-			// instead of aborting; selected is still updated.
+			// A previous id with no item in the list is skipped; when the new id has none, the
+			// lookup throws and is logged instead of aborting; selected is still updated.
 			try {
-				elemList[selected].unActive ( );
+				if (elemList.ContainsKey (selected)) {
+					elemList[selected].unActive ( );
+				}
 				elemList[id].setActive ( );
 			} catch(KeyNotFoundException e) {
 				Debug.LogWarning ("e: " + e);

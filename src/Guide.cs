@@ -623,7 +623,7 @@ public class Guide : MonoBehaviour {
 			
 			Vector3 v3 = Vector3.zero;
 			foreach (string _id in UserData.instance.BUILD.Keys) {
-				if (UserData.instance.BUILD[_id].typeId == 1) {
+				if (UserData.instance.BUILD[_id].typeId == 1 && UserData.instance.BUILD[_id].go != null) {
 					v3 = UserData.instance.BUILD[_id].go.transform.position;
 					break;
 				}
@@ -661,7 +661,7 @@ public class Guide : MonoBehaviour {
 			
 			Vector3 v3 = Vector3.zero;
 			foreach (string _id in UserData.instance.BUILD.Keys) {
-				if (UserData.instance.BUILD[_id].typeId == 1) {
+				if (UserData.instance.BUILD[_id].typeId == 1 && UserData.instance.BUILD[_id].go != null) {
 					v3 = UserData.instance.BUILD[_id].go.transform.position;
 					break;
 				}

@@ -536,9 +536,9 @@ public class Guide : MonoBehaviour {
 			
 			Vector3 v3 = Vector3.zero;
 			foreach (string _id in UserData.instance.BUILD.Keys) {
-				// This takes the first field of type 1 whether or not it has a scene object,
-				// unlike the checks at steps 100201 and 100401.
-				if (UserData.instance.BUILD [_id].typeId == 1) {
+				// This takes the first field of type 1 that has a scene object, as the checks at
+				// steps 100201 and 100401 do.
+				if (UserData.instance.BUILD [_id].typeId == 1 && UserData.instance.BUILD [_id].go != null) {
 					v3 = UserData.instance.BUILD [_id].go.transform.position;
 					break;
 				}
@@ -623,7 +623,7 @@ public class Guide : MonoBehaviour {
 			
 			Vector3 v3 = Vector3.zero;
 			foreach (string _id in UserData.instance.BUILD.Keys) {
-				if (UserData.instance.BUILD[_id].typeId == 1) {
+				if (UserData.instance.BUILD[_id].typeId == 1 && UserData.instance.BUILD[_id].go != null) {
 					v3 = UserData.instance.BUILD[_id].go.transform.position;
 					break;
 				}
@@ -661,7 +661,7 @@ public class Guide : MonoBehaviour {
 			
 			Vector3 v3 = Vector3.zero;
 			foreach (string _id in UserData.instance.BUILD.Keys) {
-				if (UserData.instance.BUILD[_id].typeId == 1) {
+				if (UserData.instance.BUILD[_id].typeId == 1 && UserData.instance.BUILD[_id].go != null) {
 					v3 = UserData.instance.BUILD[_id].go.transform.position;
 					break;
 				}
@@ -1999,6 +1999,7 @@ public class Guide : MonoBehaviour {
 			__st_arrow.SetActive(false);
 			
 			__st_hand.SetActive(true);
+			DOTween.Kill (__st_hand.transform);
 			__st_hand.transform.localPosition = new Vector3(0, 100, -200);
 			__st_hand.transform.DOLocalPath(new Vector3[] {new Vector3(0, 100, -200), new Vector3(0, 45, -200), new Vector3(70, 10, -200), new Vector3(10, -30, -200), new Vector3(-60, 0, -200)}, 150, PathType.Linear, PathMode.Ignore, 10).SetLoops(-1).SetSpeedBased().SetEase(Ease.Linear);
 		}
@@ -2127,12 +2128,11 @@ public class Guide : MonoBehaviour {
 			DOTween.Kill (__ui_arrow.transform);
 			Vector3[] path = new Vector3[1];
 			if (UIMain.instance.toggle_menu) {
-				// Unlike the other menu-arrow positions, these do not apply Util.differ().
-				__ui_arrow.transform.localPosition = new Vector3 (165f, -125, 0);
-				path[0] = new Vector3 (165, -170, 0);
+				__ui_arrow.transform.localPosition = new Vector3 (165f, -125 - Util.differ (), 0);
+				path[0] = new Vector3 (165, -170 - Util.differ (), 0);
 			} else {
-				__ui_arrow.transform.localPosition = new Vector3 (497, -60, 0);
-				path[0] = new Vector3 (497, -120, 0);
+				__ui_arrow.transform.localPosition = new Vector3 (497, -60 - Util.differ (), 0);
+				path[0] = new Vector3 (497, -120 - Util.differ (), 0);
 			}
 			__ui_arrow.transform.DOLocalPath(path, 150, PathType.Linear, PathMode.Ignore, 10).SetLoops(-1, LoopType.Yoyo).SetSpeedBased().SetEase(Ease.Linear);
 		}

@@ -110,16 +110,20 @@ namespace dialog {
 
 			__txt_args1.text = "无加成";
 			__txt_args2.text = "无加成";
-			// With exactly one nonzero bonus, reading t[1] throws ArgumentOutOfRangeException.
+			// With exactly one nonzero bonus, the second label keeps "无加成".
 			if (t.Count > 0) {
 				__txt_args1.text = t[0].Key + "+" + t[0].Value + "%";
+			}
+			if (t.Count > 1) {
 				__txt_args2.text = t[1].Key + "+" + t[1].Value + "%";
 			}
 
-			// When the previous or new id has no item in the list, the lookup throws and is logged
-			// instead of aborting; selected is still updated.
+			// A previous id with no item in the list is skipped; when the new id has none, the
+			// lookup throws and is logged instead of aborting; selected is still updated.
 			try {
-				elemList[selected].unActive ( );
+				if (elemList.ContainsKey (selected)) {
+					elemList[selected].unActive ( );
+				}
 				elemList[id].setActive ( );
 			} catch(KeyNotFoundException e) {
 				Debug.LogWarning ("e: " + e);

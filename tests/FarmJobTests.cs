@@ -193,8 +193,10 @@ public class FarmJobTests
             Play.Until(() => Host.Resolve("33") != null, 2);
             Play.Do("tap 33");
             Assert.True(Play.Until(() => UIMoveBar.instance.gameObject.activeSelf, 2), "no move bar");
+            if (pens == 1) Play.Do("touch " + u.BUILD["-1"].go.name + " by 0 -128"); // off the first pen, which stands where a new one shows
             Play.Do("tap UIMoveBar.__btn_submit");
         }
+        Assert.Equal(2, u.BUILD.Count(b => b.Value.staticId == 3001 && b.Key != "-1"));
         BuildDataVo pen = u.BUILD.Values.First(b => b.staticId == 3001);
         Play.Do("tap UIMain.__btn_shop");
         Play.Until(() => Host.Resolve("31") != null, 2);

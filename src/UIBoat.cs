@@ -127,12 +127,13 @@ public class UIBoat : MonoBehaviour
                 __go_gangkou[i].name = (i + 1).ToString();
                 Transform bs = __go_gangkou[i].transform.FindChild("Boat");
                 JsonData port = UserData.instance.BERTH[__go_gangkou[i].name];
+                // The boat drawn at the port goes first; an occupied port then draws its berthed boat.
+                if (bs.FindChild("boat") != null)
+                {
+                    Destroy(bs.FindChild("boat").gameObject);
+                }
                 if (int.Parse(port["userId"].ToString()) > 0)
                 {
-                    if (bs.FindChild("boat") != null)
-                    {
-                        Destroy(bs.FindChild("boat").gameObject);
-                    }
                     entity.BoatVo boat = Conf.boat(int.Parse(port["boatSid"].ToString()));
                     GameObject go = GameObject.Instantiate(Resources.Load<GameObject>("Builds/Boat/" + boat.photo)) as GameObject;
                     go.name = "boat";
@@ -148,13 +149,6 @@ public class UIBoat : MonoBehaviour
                         // Each child is pushed back in z by its index so later parts draw in
                         // order; createBoat shifts the other way.
                         trs[j].localPosition -= new Vector3(0, 0, j);
-                    }
-                }
-                else
-                {
-                    if (bs.FindChild("boat") != null)
-                    {
-                        Destroy(bs.FindChild("boat").gameObject);
                     }
                 }
             }

@@ -31,7 +31,7 @@ public static class Play
     public static void Start()
     {
         if (server != null) return;
-        server = GameServer.Start(8988, Path.Combine(Root, "server"), Res);
+        Serve(Res);
         Host.RegisterScenes();
         Host.Output = s => { lock (Log) { Log.AppendLine(s); if (s.StartsWith("[") && s.Contains("Exception")) Failure ??= s; } };
     }

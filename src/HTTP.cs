@@ -23,7 +23,7 @@ public class HTTP : BaseMonoBehaviour<HTTP> {
         DontDestroyOnLoad(gameObject);
 
 		ip = Array.Find(Dns.GetHostAddresses(Const.NET.APP_IP), a => a.AddressFamily == AddressFamily.InterNetwork);
-		ipe = new IPEndPoint(ip, int.Parse("8988"));
+		ipe = new IPEndPoint(ip, int.Parse(Const.NET.APP_PORT));
         StartCoroutine(ping());
     }
 

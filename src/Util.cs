@@ -262,8 +262,8 @@ public class Util
 		if (h > 1) {
 			fh = 1f * (h - 1);
 		}
-		float u = 1f * (y * 64) - (x * 64) + -78;
-		float v = 1f * (x * 32) + (y * 32) + -780;
+		float u = 1f * (y * 64) - (x * 64) + Const.MAP.OFFSET_X;
+		float v = 1f * (x * 32) + (y * 32) + Const.MAP.OFFSET_Y;
 		float z = (100 - (((x + y) * 32) + 32) / 32) * -1 + fh;
 		return new Vector3 (u, v, z);
 	}
@@ -309,10 +309,10 @@ public class Util
 		if (n < 0) {
 			ex = -1;
 		}
-		if (ey > 39) {
+		if (ey > Const.MAP.ROWS) {
 			ey = -1;
 		}
-		if (ex > 35) {
+		if (ex > Const.MAP.COLS) {
 			ex = -1;
 		}
 		return new Vector2 (ex, ey);

@@ -51,8 +51,7 @@ public class Util
 	/// <param name="go">Go.</param>
 	public static UtilTools o (UnityEngine.UI.Button go)
 	{
-		UtilTools comp = new UtilTools (go);
-		return comp;
+		return new UtilTools (go);
 	}
 
 	/// <summary>
@@ -61,8 +60,7 @@ public class Util
 	/// <param name="go">Go.</param>
 	public static UtilTools o (GameObject go)
 	{
-		UtilTools comp = new UtilTools (go);
-		return comp;
+		return new UtilTools (go);
 	}
 
 	/// <summary>

@@ -4,12 +4,12 @@ using LitJson;
 
 public class StaticData
 {
-    private static Dictionary<string, Dictionary<int, JsonData>> dict1 = new Dictionary<string, Dictionary<int, JsonData>>();
-    private static Dictionary<string, string[]> dict2 = new Dictionary<string, string[]>();
+    private static Dictionary<string, Dictionary<int, JsonData>> tableRows = new Dictionary<string, Dictionary<int, JsonData>>();
+    private static Dictionary<string, string[]> tableIds = new Dictionary<string, string[]>();
 	public static Dictionary<int, JsonData> Load(string name)
 	{
-        if (dict1.ContainsKey(name))
-            return dict1[name];
+        if (tableRows.ContainsKey(name))
+            return tableRows[name];
 
         Dictionary<int, JsonData> dict = new Dictionary<int, JsonData>();
 
@@ -45,14 +45,14 @@ public class StaticData
             }
             i++;
         }
-        dict1.Add(name, dict);
+        tableRows.Add(name, dict);
         return dict;
 	}
     
 	public static string[] LoadIds(string name)
 	{
-		if (dict2.ContainsKey(name))
-			return dict2[name];
+		if (tableIds.ContainsKey(name))
+			return tableIds[name];
 		
 		string file = Util.RES_PATH + name.ToLower() + ".json";
 
@@ -68,7 +68,7 @@ public class StaticData
 		
 		string[] id = tmp[0].Split(',');
 		
-		dict2.Add(name, id);
+		tableIds.Add(name, id);
 		
 		return id;
 	}

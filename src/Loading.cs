@@ -48,35 +48,35 @@ public class Loading : MonoBehaviour
             // ServerData().
             if (Const.Session.userId == Const.Session.viewId)
             {
-                int cachCst = 0;
+                int cacheCount = 0;
                 int localUserId = 0;//在本地存储的角色的信息
                 if (File.Exists(Util.DATA_PATH + "/build.dy"))
                 {
-                    cachCst++;
+                    cacheCount++;
                 }
                 if (File.Exists(Util.DATA_PATH + "/info.dy"))
                 {
-                    cachCst++;
+                    cacheCount++;
                 }
                 if (File.Exists(Util.DATA_PATH + "/item.dy"))
                 {
-                    cachCst++;
+                    cacheCount++;
                 }
                 if (File.Exists(Util.DATA_PATH + "/task.dy"))
                 {
-                    cachCst++;
+                    cacheCount++;
                 }
                 if (File.Exists(Util.DATA_PATH + "/role.dy"))                
                 {
-                    cachCst++;
+                    cacheCount++;
                 }
                 if (File.Exists(Util.DATA_PATH + "/order.dy"))
                 {
-                    cachCst++;
+                    cacheCount++;
                 }
                 // localUserId is always 0 here, so this branch runs only when the session userId
                 // is 0.
-                if(cachCst==6 && Const.Session.userId==localUserId)
+                if(cacheCount==6 && Const.Session.userId==localUserId)
                 {
                     __txt_status.text = "0.5%";
                     ServerData();

@@ -269,7 +269,7 @@ public class Util
 	public static Vector2 getMouse (float px, float py)
 	{
 		float l = Mathf.Abs (py / 0.5f);
-		float _64 = Mathf.Sqrt (Mathf.Pow (32, 2) + Mathf.Pow (64, 2));
+		float tileEdge = Mathf.Sqrt (Mathf.Pow (32, 2) + Mathf.Pow (64, 2));
 		float k = Mathf.Abs (py) / l;
 
 		float x, y;
@@ -292,10 +292,10 @@ public class Util
 		float line_4 = Mathf.Sqrt (Mathf.Pow (n, 2) + Mathf.Pow (y, 2));
 
 		float d1 = Mathf.Sqrt (Mathf.Pow (py, 2) + Mathf.Pow (l, 2)) - line_2;
-		float ex = Mathf.Floor (d1 / _64);
+		float ex = Mathf.Floor (d1 / tileEdge);
 
 		float d2 = Mathf.Sqrt (Mathf.Pow (py, 2) + Mathf.Pow (l, 2)) - line_4;
-		float ey = Mathf.Floor (d2 / _64);
+		float ey = Mathf.Floor (d2 / tileEdge);
 
 		if (py < 0) {
 			ex = -1;

@@ -95,8 +95,8 @@ public partial class Enter : MonoBehaviour {
         }
         __txt_version.text = "P4 V" + Application.version;
         //init
-        Vector3 v3 = new Vector3(-160f, -100, 0f);
-        Vector3 v2 = new Vector3(160f, -100, 0f);
+        Vector3 quickPos = new Vector3(-160f, -100, 0f);
+        Vector3 loginPos = new Vector3(160f, -100, 0f);
         __btn_quick.gameObject.SetActive(true);
         __btn_login.gameObject.SetActive(true);
 
@@ -109,8 +109,8 @@ public partial class Enter : MonoBehaviour {
         __btn_quick.transform.DOScale(new Vector3(1f, 1f, 1f), 0.8f).SetEase(Ease.OutBack);
         __btn_login.transform.DOScale(new Vector3(1f, 1f, 1f), 0.8f).SetEase(Ease.OutBack);
 
-        __btn_quick.transform.DOLocalMove(v3, 0.8f).SetEase(Ease.OutBack);
-        __btn_login.transform.DOLocalMove(v2, 0.8f).SetEase(Ease.OutBack);
+        __btn_quick.transform.DOLocalMove(quickPos, 0.8f).SetEase(Ease.OutBack);
+        __btn_login.transform.DOLocalMove(loginPos, 0.8f).SetEase(Ease.OutBack);
     }
 
     void evt_gameinfo(GameObject go,string args)

@@ -27,7 +27,7 @@ public class HTTP : BaseMonoBehaviour<HTTP> {
         StartCoroutine(ping());
     }
 
-    Vector3 mousePos()
+    Vector3 cameraPos()
     {
         if (Camera.main == null)
             return Vector3.zero;

@@ -525,13 +525,13 @@ public class BuildDataVo
         t = UserData.instance.buffer(7,itemVo.ctime) - (Util.dt2time() - etime);
         // Each queued item is rounded up on its own, so two items with 100 seconds left each cost
         // 2, not 1.
-        price = Mathf.CeilToInt ((float)t/900f);
+        price = Mathf.CeilToInt (t/900f);
         for (int i = 1; i < work.Count; i++) {
             itemVo = Conf.item (work [i]);
             // Items behind the first have not started yet, so each is priced at its full buffered
             // duration with nothing taken off for elapsed time.
             t = UserData.instance.buffer(7,itemVo.ctime);
-            price += Mathf.CeilToInt ((float)t/900f);
+            price += Mathf.CeilToInt (t/900f);
         }
       }
     } else if (typeId == 2) {

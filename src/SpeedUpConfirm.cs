@@ -63,7 +63,7 @@ public class SpeedUpConfirm : UIDialogBase
 				int resultTime = total - (Util.dt2time() - ctime);
 				// One diamond per started 15 minutes left: 901 seconds left gives ceil(901/900) =
 				// 2.
-				int num = (int)Mathf.CeilToInt (resultTime / (15.0f * 60));
+				int num = Mathf.CeilToInt (resultTime / (15.0f * 60));
 
 				// The diamond count is recomputed here rather than read from the label, so it
 				// matches the time left at the moment of the click.
@@ -91,7 +91,7 @@ public class SpeedUpConfirm : UIDialogBase
 				});
 			} else if (types == 2) {
 				int resultTime = total - (Util.dt2time() - ctime);
-				int num = (int)Mathf.CeilToInt (resultTime / (15.0f * 60));
+				int num = Mathf.CeilToInt (resultTime / (15.0f * 60));
 
 				UserData.instance.consume (2, num, (bool status) => {
 					if (status) {
@@ -176,7 +176,7 @@ public class SpeedUpConfirm : UIDialogBase
 			__txt_cdtime.text = Util.sec2cd(resultTime);
 			// Elapsed time over total time, so 450 of 900 seconds gives 0.5; a total of zero would
 			// make this divide by zero.
-			__img_slider.fillAmount = (float)((float)(Util.dt2time() - ctime) / (float)total);
+			__img_slider.fillAmount = (float)(Util.dt2time() - ctime) / (float)total;
 
 			// All three buttons show the same diamond cost in mode 2, using the same 15-minute
 			// rule as evt_speed_up.

@@ -439,8 +439,8 @@ public class Build : MonoBehaviour
 				
 				// Shifts map-local coordinates by the same offsets used on the camera in create
 				// and useAdorn, so Util.getMouse receives one consistent origin.
-				px = pos.x - -78.0f;
-				py = pos.y - -780.0f;
+				px = pos.x - Const.MAP.OFFSET_X;
+				py = pos.y - Const.MAP.OFFSET_Y;
 				
 				// 建筑和宠物都可以移动，这时要注意鼠标点到的是哪个建筑
 				Vector2 vector = Util.getMouse(px,py);
@@ -657,8 +657,8 @@ public class Build : MonoBehaviour
 	public void create(StoreVo store) {
 		storeCreate = store;
 		BuildVo build = Conf.build(store.itemId);
-		float x = __go_camera.transform.localPosition.x - -78.0f;
-		float y = __go_camera.transform.localPosition.y - -780.0f;
+		float x = __go_camera.transform.localPosition.x - Const.MAP.OFFSET_X;
+		float y = __go_camera.transform.localPosition.y - Const.MAP.OFFSET_Y;
 		Vector2 vv = Util.getMouse(x,y);
 		// Cells that fall off-grid or on the edge fall back to 20,6.
 		if(vv.x <= 0) {
@@ -778,8 +778,8 @@ public class Build : MonoBehaviour
 		useItemId = itemId;
 		BuildVo build = Conf.build(buildId);
 		
-		float x = __go_camera.transform.localPosition.x - -78.0f;
-		float y = __go_camera.transform.localPosition.y - -780.0f;
+		float x = __go_camera.transform.localPosition.x - Const.MAP.OFFSET_X;
+		float y = __go_camera.transform.localPosition.y - Const.MAP.OFFSET_Y;
 		Vector2 vv = Util.getMouse(x,y);
 		if(vv.x <= 0) {
 			vv.x = 20;

@@ -887,8 +887,8 @@ public class BuildDataVo
         Vector3 op = Build.instance.__go_map.transform.InverseTransformPoint(pet[index].transform.position);
         // Moves the point into the map's grid space before the lookup. If any pet falls outside
         // the map, the loop stops and the remaining pets keep their old cells.
-        float posx = op.x - (-78f);
-        float posy = op.y - (-780f);
+        float posx = op.x - Const.MAP.OFFSET_X;
+        float posy = op.y - Const.MAP.OFFSET_Y;
         Vector2 point=Util.getMouse(posx,posy);
         if (point.x == -1 || point.y == -1) {
           return;

@@ -59,7 +59,7 @@ public class OrderRole {
     {
         float num16 = x + (w / 2);
         float num17 = y + (h / 2);
-        return new Vector3((y * HEIGHT) - (x * HEIGHT) + -78, (x * 16) + (y * 16) + -780, (((num16 / 2) + (num17 / 2)) - 100));
+        return new Vector3((y * HEIGHT) - (x * HEIGHT) + Const.MAP.OFFSET_X, (x * 16) + (y * 16) + Const.MAP.OFFSET_Y, (((num16 / 2) + (num17 / 2)) - 100));
     }
 
     //返回方式

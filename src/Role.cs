@@ -453,7 +453,7 @@ public class Role : MonoBehaviour {
                 var bt = tobuild[rd];
                 // Converts the current local position to a tile. -(-78) adds 78 to x, and y gets
                 // +780+32, the same offsets used wherever a local point becomes a tile.
-                position = Util.getMouse(transform.localPosition.x - -78, transform.localPosition.y - -780 + 32);
+                position = Util.getMouse(transform.localPosition.x - Const.MAP.OFFSET_X, transform.localPosition.y - Const.MAP.OFFSET_Y + 32);
                 StartCoroutine(findYield(new Vector2(bt.x, bt.y)));
             }
 		}
@@ -505,7 +505,7 @@ public class Role : MonoBehaviour {
 			}
 			var rd = UnityEngine.Random.Range (0, tofeed.Count);
 			Vector2 target = tofeed[rd];
-			position = Util.getMouse(transform.localPosition.x-(-78), transform.localPosition.y-(-780)+32);
+			position = Util.getMouse(transform.localPosition.x-Const.MAP.OFFSET_X, transform.localPosition.y-Const.MAP.OFFSET_Y+32);
 			StartCoroutine(findYield(target));
 		}
 		
@@ -513,7 +513,7 @@ public class Role : MonoBehaviour {
 
 	public void begin(){
 		changeAvatar ();
-		position = Util.getMouse(transform.localPosition.x-(-78), transform.localPosition.y-(-780)+32);
+		position = Util.getMouse(transform.localPosition.x-Const.MAP.OFFSET_X, transform.localPosition.y-Const.MAP.OFFSET_Y+32);
 		StartCoroutine(findPath());
 	}
 
@@ -534,7 +534,7 @@ public class Role : MonoBehaviour {
 			{
 				_cancelWork = false;
 				DOTween.Kill(transform, false);
-				position = Util.getMouse(path[index-1].x-(-78), path[index-1].y-(-780)+32);
+				position = Util.getMouse(path[index-1].x-Const.MAP.OFFSET_X, path[index-1].y-Const.MAP.OFFSET_Y+32);
 				StartCoroutine(findPath());
 				return;
 			}
@@ -542,7 +542,7 @@ public class Role : MonoBehaviour {
 			{
 				_gotoLabour = false;
 				DOTween.Kill(transform, false);
-				position = Util.getMouse(path[index-1].x-(-78), path[index-1].y-(-780)+32);
+				position = Util.getMouse(path[index-1].x-Const.MAP.OFFSET_X, path[index-1].y-Const.MAP.OFFSET_Y+32);
 				StartCoroutine(findYield(_target));
 				return;
 			}
@@ -554,7 +554,7 @@ public class Role : MonoBehaviour {
 				// waypoint. Each 90-degree quadrant chooses which tiles to test for decorations.
 				var jd = 180 - Mathf.Atan2(transform.localPosition.x - path[index].x,transform.localPosition.y - path[index].y) * 180 / Mathf.PI;
 				if(jd >=0f && jd <90f){
-					Vector2 last = Util.getMouse(path[index-1].x-(-78), path[index-1].y-(-780)+32);
+					Vector2 last = Util.getMouse(path[index-1].x-Const.MAP.OFFSET_X, path[index-1].y-Const.MAP.OFFSET_Y+32);
 					string key = last.x+"_"+last.y;
 					string upKey = last.x+"_"+(last.y-1);
 
@@ -569,7 +569,7 @@ public class Role : MonoBehaviour {
 					}
 				}
 				else if(jd >=90f && jd <180f){
-					Vector2 last = Util.getMouse(path[index].x-(-78), path[index].y-(-780)+32);
+					Vector2 last = Util.getMouse(path[index].x-Const.MAP.OFFSET_X, path[index].y-Const.MAP.OFFSET_Y+32);
 					string key = last.x+"_"+last.y;
 					string upKey = (last.x-1)+"_"+last.y;
 					if(UserData.instance.ADORN.ContainsKey(key)&&UserData.instance.ADORN.ContainsKey(upKey))
@@ -579,7 +579,7 @@ public class Role : MonoBehaviour {
 						skeleton.state.Complete += CompleteSkip;
 					}
 				}else if(jd >=180f && jd <270f){
-					Vector2 last = Util.getMouse(path[index].x-(-78), path[index].y-(-780)+32);
+					Vector2 last = Util.getMouse(path[index].x-Const.MAP.OFFSET_X, path[index].y-Const.MAP.OFFSET_Y+32);
 					string key = last.x+"_"+last.y;
 					string upKey = (last.x)+"_"+(last.y-1);
 					
@@ -590,7 +590,7 @@ public class Role : MonoBehaviour {
 						skeleton.state.Complete += CompleteSkip;
 					}
 				}else if(jd >=270f && jd <360f){
-					Vector2 last = Util.getMouse(path[index-1].x-(-78), path[index-1].y-(-780)+32);
+					Vector2 last = Util.getMouse(path[index-1].x-Const.MAP.OFFSET_X, path[index-1].y-Const.MAP.OFFSET_Y+32);
 					string key = last.x+"_"+last.y;
 					string upKey = (last.x-1)+"_"+(last.y);
 					
@@ -605,7 +605,7 @@ public class Role : MonoBehaviour {
 			}
 			else
 			{
-				position = Util.getMouse(path[index-1].x-(-78), path[index-1].y-(-780)+32);
+				position = Util.getMouse(path[index-1].x-Const.MAP.OFFSET_X, path[index-1].y-Const.MAP.OFFSET_Y+32);
 				callback();
 			}
 		}).SetEase(Ease.Linear);

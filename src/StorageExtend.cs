@@ -44,8 +44,8 @@ public class StorageExtend : UIDialogBase
 		fulfil = true;
 		// Capacity is PACK_TOTAL + 3 per extension, so with 2 extensions and a base of 50 it shows
 		// 56 now and 59 next.
-		__txt_now.text = "当前容量：" + (UserData.instance.PACK_EXTEND * 3 + UserData.instance.PACK_TOTAL);
-		__txt_next.text = "扩充后容量：" + ((UserData.instance.PACK_EXTEND + 1) * 3 + UserData.instance.PACK_TOTAL);
+		__txt_now.text = "当前容量：" + (UserData.instance.PACK_EXTEND * Storage.EXTEND_STEP + UserData.instance.PACK_TOTAL);
+		__txt_next.text = "扩充后容量：" + ((UserData.instance.PACK_EXTEND + 1) * Storage.EXTEND_STEP + UserData.instance.PACK_TOTAL);
 		for(int i = 0; i < 5; i++){
 			Image icon = __go_items[i].transform.FindChild ("Icon").GetComponent<Image>();
 			Text num = __go_items[i].transform.FindChild ("Num").GetComponent<Text>();

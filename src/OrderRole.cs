@@ -57,9 +57,9 @@ public class OrderRole {
     /// </summary>
     Vector3 GridPoint(float x, float y, float w, float h)
     {
-        float num16 = x + (w / 2);
-        float num17 = y + (h / 2);
-        return new Vector3((y * HEIGHT) - (x * HEIGHT) + Const.MAP.OFFSET_X, (x * 16) + (y * 16) + Const.MAP.OFFSET_Y, (((num16 / 2) + (num17 / 2)) - 100));
+        float centerX = x + (w / 2);
+        float centerY = y + (h / 2);
+        return new Vector3((y * HEIGHT) - (x * HEIGHT) + Const.MAP.OFFSET_X, (x * 16) + (y * 16) + Const.MAP.OFFSET_Y, (((centerX / 2) + (centerY / 2)) - 100));
     }
 
     //返回方式

@@ -330,7 +330,7 @@ public class Build : MonoBehaviour
 				Util.TADAY = Util.RealTime.Year + "-" + Util.RealTime.Month + "-" + Util.RealTime.Day;
 
 				if(UserData.instance != null) {
-					bool flag1 = false;
+					bool landCleared = false;
 					for(int i = 0; i < UserData.instance.obstruct.Count; i++) {
 						// Each obstruct entry is pipe-separated; fields 2, 3 and 4 are read as
 						// status, start time and a price offset. Entries with too few fields throw
@@ -347,7 +347,7 @@ public class Build : MonoBehaviour
 								// entry must already exist in the list.
 								UserData.instance.obstruct[i + 1] = sss[0] + "|" + (int.Parse(sss[1]) + 1) + "|" + 1 + "|0";
 							}
-							flag1 = true;
+							landCleared = true;
 							// At most one entry advances per tick.
 							break;
 						}
@@ -355,19 +355,19 @@ public class Build : MonoBehaviour
 						
 						}
 					}
-					if(flag1) {
+					if(landCleared) {
 						Adorn.instance.refresh();
 					}
 
-					bool flag = false;
+					bool taskCompleted = false;
 					foreach(int key in UserData.instance.TASK.Keys) {
 						if(UserData.instance.TASK[key]["status"].ToString().Equals("2")) {
-							flag = true;
+							taskCompleted = true;
 							break;
 						}
 					}
 
-					UIMain.instance.__go_task_new.SetActive(flag);
+					UIMain.instance.__go_task_new.SetActive(taskCompleted);
 				}
 				// Random.Range with int bounds excludes the upper bound, so num is 1 to 9 and coal
 				// ghosts refresh on about one tick in nine.

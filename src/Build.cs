@@ -399,9 +399,9 @@ public class Build : MonoBehaviour
 			
 			// 缩放相机
 			if(UnityEngine.Input.touchCount == 2) {
-				Vector2 vector2_1 = UnityEngine.Input.GetTouch(0).position;
-				Vector2 vector2_2 = UnityEngine.Input.GetTouch(1).position;
-				float newDist = Vector2.Distance(vector2_1, vector2_2);
+				Vector2 touch0 = UnityEngine.Input.GetTouch(0).position;
+				Vector2 touch1 = UnityEngine.Input.GetTouch(1).position;
+				float newDist = Vector2.Distance(touch0, touch1);
 				// Fingers spreading apart lower orthographicSize, which zooms in; the change is
 				// the gap between the two fingers' frame deltas divided by 200.
 				if(newDist > lastDist) {

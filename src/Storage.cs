@@ -164,26 +164,26 @@ public class Storage : MonoBehaviour
 
         // Content height covers ceil(total / 3) rows, e.g. 33 cells gives 11 rows.
         __go_content.GetComponent<RectTransform>().sizeDelta = new Vector2(0, dy * Mathf.CeilToInt(total / 3f));
-        int i2 = 0;
-        int i3 = 0;
-        int i4 = 0;
-        for (int i1 = 0; i1 < total; i1++)
+        int inRow = 0;
+        int row = 0;
+        int column = 0;
+        for (int i = 0; i < total; i++)
         {
             // 显示剩余数量个物品格子
             GameObject go = GameObject.Instantiate(__go_item) as GameObject;
             StorageItem sc = go.GetComponent<StorageItem>();
             sc.clear();
             go.transform.SetParent(__go_content.transform);
-            // i4 is the column and i3 the row; rows go downward, hence the negated y.
-            go.transform.localPosition = new Vector3(dx * i4, i3 * dy * -1, 0);
+            // column is the column and row the row; rows go downward, hence the negated y.
+            go.transform.localPosition = new Vector3(dx * column, row * dy * -1, 0);
             go.transform.localScale = __go_item.transform.localScale;
-            i4++;
-            i2++;
-            if (i2 == 3)
+            column++;
+            inRow++;
+            if (inRow == 3)
             {
-                i3++;
-                i2 = 0;
-                i4 = 0;
+                row++;
+                inRow = 0;
+                column = 0;
             }
             elemList.Add(sc);
         }

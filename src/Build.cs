@@ -335,17 +335,17 @@ public class Build : MonoBehaviour
 						// Each obstruct entry is pipe-separated; fields 2, 3 and 4 are read as
 						// status, start time and a price offset. Entries with too few fields throw
 						// IndexOutOfRangeException and are skipped.
-						string [] sss = UserData.instance.obstruct[i].ToString().Split('|');
+						string [] info = UserData.instance.obstruct[i].ToString().Split('|');
 						try {
 						// Once a status-3 entry has been waiting longer than the time from
 						// Conf.roleprice(700 + field 4), it resets to status 0 and, below level 5,
 						// unlocks the next entry at i + 1.
-						if(int.Parse(sss[2]) == 3 && Util.dt2time() - int.Parse(sss[3]) > Conf.roleprice(700 + int.Parse(sss[4])).time) {
-							UserData.instance.obstruct[i] = sss[0] + "|" + sss[1] + "|" + 0 + "|" + Util.dt2time();
-							if(int.Parse(sss[1]) < 5) {
+						if(int.Parse(info[2]) == 3 && Util.dt2time() - int.Parse(info[3]) > Conf.roleprice(700 + int.Parse(info[4])).time) {
+							UserData.instance.obstruct[i] = info[0] + "|" + info[1] + "|" + 0 + "|" + Util.dt2time();
+							if(int.Parse(info[1]) < 5) {
 								// This writes index i + 1 without a bounds check, so the following
 								// entry must already exist in the list.
-								UserData.instance.obstruct[i + 1] = sss[0] + "|" + (int.Parse(sss[1]) + 1) + "|" + 1 + "|0";
+								UserData.instance.obstruct[i + 1] = info[0] + "|" + (int.Parse(info[1]) + 1) + "|" + 1 + "|0";
 							}
 							landCleared = true;
 							// At most one entry advances per tick.

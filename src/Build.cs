@@ -817,20 +817,20 @@ public class Build : MonoBehaviour
 	}
 
 	private void evt_expand_land(string args) {
-		string [] zz = args.Split('_');
+		string [] info = args.Split('_');
 		// Expansion areas other than "a" and "c" require bridge status 2.
-		if(zz[0] != "a" && zz[0] != "c" && int.Parse(UserData.instance.bridge["status"].ToString()) != 2) {
+		if(info[0] != "a" && info[0] != "c" && int.Parse(UserData.instance.bridge["status"].ToString()) != 2) {
 			return;
 		}
 		// In state "3" the area is still in progress, so the speed-up dialog opens instead of the
 		// expand dialog.
-		if(zz[2] == "3") {
+		if(info[2] == "3") {
 			UIDialog.instance.show("UI_DIALOG_SPEED_UP");
-			SpeedUp.instance.setDataByOther(1,int.Parse(zz[3]),zz);
+			SpeedUp.instance.setDataByOther(1,int.Parse(info[3]),info);
 			return;
 		}
 		UIDialog.instance.show("UI_DIALOG_TIPS_EXTEND");
-		TipsExtend.instance.setData(zz[0],int.Parse(zz[1]));
+		TipsExtend.instance.setData(info[0],int.Parse(info[1]));
 	}
 
 	/// <summary>

@@ -16,7 +16,7 @@ public class SpeedUp : UIDialogBase
 	private void Awake()
 	{
 		instance = this;
-		Util.o(__btn_submit).press(new Const.ButtonDelegate(evt_donext));
+		Util.o(__btn_submit).press(evt_donext);
 	}
 	public void setData(string _buildId)
 	{

@@ -1,3 +1,5 @@
+using DG.Tweening;
+
 public class SpeedUp : UIDialogBase
 {
 	public UnityEngine.UI.Button __btn_submit;
@@ -48,7 +50,7 @@ public class SpeedUp : UIDialogBase
 		float offsetX = (targetX - buildData.go.transform.localPosition.x) * -1f;
 		float offsetY = (targetY - buildData.go.transform.localPosition.y) * -1f;
 		gameObject.GetComponent<UnityEngine.RectTransform>().anchoredPosition = new UnityEngine.Vector2(offsetX, offsetY);
-		DG.Tweening.ShortcutExtensions.DOLocalMove(Build.instance.__go_camera.transform, new UnityEngine.Vector3(targetX, targetY, 0f), 0.3f, false);
+		Build.instance.__go_camera.transform.DOLocalMove(new UnityEngine.Vector3(targetX, targetY, 0f), 0.3f, false);
 		update();
 		Guide.instance.OpenSpeedUp();
 	}

@@ -330,24 +330,24 @@ public class Build : MonoBehaviour
 				Util.TADAY = Util.RealTime.Year + "-" + Util.RealTime.Month + "-" + Util.RealTime.Day;
 
 				if(UserData.instance != null) {
-					bool flag1 = false;
+					bool landCleared = false;
 					for(int i = 0; i < UserData.instance.obstruct.Count; i++) {
 						// Each obstruct entry is pipe-separated; fields 2, 3 and 4 are read as
 						// status, start time and a price offset. Entries with too few fields throw
 						// IndexOutOfRangeException and are skipped.
-						string [] sss = UserData.instance.obstruct[i].ToString().Split('|');
+						string [] info = UserData.instance.obstruct[i].ToString().Split('|');
 						try {
 						// Once a status-3 entry has been waiting longer than the time from
 						// Conf.roleprice(700 + field 4), it resets to status 0 and, below level 5,
 						// unlocks the next entry at i + 1.
-						if(int.Parse(sss[2]) == 3 && Util.dt2time() - int.Parse(sss[3]) > Conf.roleprice(700 + int.Parse(sss[4])).time) {
-							UserData.instance.obstruct[i] = sss[0] + "|" + sss[1] + "|" + 0 + "|" + Util.dt2time();
-							if(int.Parse(sss[1]) < 5) {
+						if(int.Parse(info[2]) == 3 && Util.dt2time() - int.Parse(info[3]) > Conf.roleprice(700 + int.Parse(info[4])).time) {
+							UserData.instance.obstruct[i] = info[0] + "|" + info[1] + "|" + 0 + "|" + Util.dt2time();
+							if(int.Parse(info[1]) < 5) {
 								// This writes index i + 1 without a bounds check, so the following
 								// entry must already exist in the list.
-								UserData.instance.obstruct[i + 1] = sss[0] + "|" + (int.Parse(sss[1]) + 1) + "|" + 1 + "|0";
+								UserData.instance.obstruct[i + 1] = info[0] + "|" + (int.Parse(info[1]) + 1) + "|" + 1 + "|0";
 							}
-							flag1 = true;
+							landCleared = true;
 							// At most one entry advances per tick.
 							break;
 						}
@@ -355,19 +355,19 @@ public class Build : MonoBehaviour
 						
 						}
 					}
-					if(flag1) {
+					if(landCleared) {
 						Adorn.instance.refresh();
 					}
 
-					bool flag = false;
+					bool taskCompleted = false;
 					foreach(int key in UserData.instance.TASK.Keys) {
 						if(UserData.instance.TASK[key]["status"].ToString().Equals("2")) {
-							flag = true;
+							taskCompleted = true;
 							break;
 						}
 					}
 
-					UIMain.instance.__go_task_new.SetActive(flag);
+					UIMain.instance.__go_task_new.SetActive(taskCompleted);
 				}
 				// Random.Range with int bounds excludes the upper bound, so num is 1 to 9 and coal
 				// ghosts refresh on about one tick in nine.
@@ -399,9 +399,9 @@ public class Build : MonoBehaviour
 			
 			// 缩放相机
 			if(UnityEngine.Input.touchCount == 2) {
-				Vector2 vector2_1 = UnityEngine.Input.GetTouch(0).position;
-				Vector2 vector2_2 = UnityEngine.Input.GetTouch(1).position;
-				float newDist = Vector2.Distance(vector2_1, vector2_2);
+				Vector2 touch0 = UnityEngine.Input.GetTouch(0).position;
+				Vector2 touch1 = UnityEngine.Input.GetTouch(1).position;
+				float newDist = Vector2.Distance(touch0, touch1);
 				// Fingers spreading apart lower orthographicSize, which zooms in; the change is
 				// the gap between the two fingers' frame deltas divided by 200.
 				if(newDist > lastDist) {
@@ -439,8 +439,8 @@ public class Build : MonoBehaviour
 				
 				// Shifts map-local coordinates by the same offsets used on the camera in create
 				// and useAdorn, so Util.getMouse receives one consistent origin.
-				px = pos.x - -78.0f;
-				py = pos.y - -780.0f;
+				px = pos.x - Const.MAP.OFFSET_X;
+				py = pos.y - Const.MAP.OFFSET_Y;
 				
 				// 建筑和宠物都可以移动，这时要注意鼠标点到的是哪个建筑
 				Vector2 vector = Util.getMouse(px,py);
@@ -657,8 +657,8 @@ public class Build : MonoBehaviour
 	public void create(StoreVo store) {
 		storeCreate = store;
 		BuildVo build = Conf.build(store.itemId);
-		float x = __go_camera.transform.localPosition.x - -78.0f;
-		float y = __go_camera.transform.localPosition.y - -780.0f;
+		float x = __go_camera.transform.localPosition.x - Const.MAP.OFFSET_X;
+		float y = __go_camera.transform.localPosition.y - Const.MAP.OFFSET_Y;
 		Vector2 vv = Util.getMouse(x,y);
 		// Cells that fall off-grid or on the edge fall back to 20,6.
 		if(vv.x <= 0) {
@@ -778,8 +778,8 @@ public class Build : MonoBehaviour
 		useItemId = itemId;
 		BuildVo build = Conf.build(buildId);
 		
-		float x = __go_camera.transform.localPosition.x - -78.0f;
-		float y = __go_camera.transform.localPosition.y - -780.0f;
+		float x = __go_camera.transform.localPosition.x - Const.MAP.OFFSET_X;
+		float y = __go_camera.transform.localPosition.y - Const.MAP.OFFSET_Y;
 		Vector2 vv = Util.getMouse(x,y);
 		if(vv.x <= 0) {
 			vv.x = 20;
@@ -817,20 +817,20 @@ public class Build : MonoBehaviour
 	}
 
 	private void evt_expand_land(string args) {
-		string [] zz = args.Split('_');
+		string [] info = args.Split('_');
 		// Expansion areas other than "a" and "c" require bridge status 2.
-		if(zz[0] != "a" && zz[0] != "c" && int.Parse(UserData.instance.bridge["status"].ToString()) != 2) {
+		if(info[0] != "a" && info[0] != "c" && int.Parse(UserData.instance.bridge["status"].ToString()) != 2) {
 			return;
 		}
 		// In state "3" the area is still in progress, so the speed-up dialog opens instead of the
 		// expand dialog.
-		if(zz[2] == "3") {
+		if(info[2] == "3") {
 			UIDialog.instance.show("UI_DIALOG_SPEED_UP");
-			SpeedUp.instance.setDataByOther(1,int.Parse(zz[3]),zz);
+			SpeedUp.instance.setDataByOther(1,int.Parse(info[3]),info);
 			return;
 		}
 		UIDialog.instance.show("UI_DIALOG_TIPS_EXTEND");
-		TipsExtend.instance.setData(zz[0],int.Parse(zz[1]));
+		TipsExtend.instance.setData(info[0],int.Parse(info[1]));
 	}
 
 	/// <summary>

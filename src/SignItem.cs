@@ -11,7 +11,6 @@ public class SignItem : UnityEngine.MonoBehaviour, UnityEngine.EventSystems.IPoi
 	public UnityEngine.RectTransform __rect_content;
 	private int id;
 	private bool isGive;
-	private static Const.HttpDelegateJsonData fb;
 	public void setData(entity.SignVo data, LitJson.JsonData logs, int today)
 	{
 		__txt_day.text = string.Format("第{0}天", data.day);

@@ -180,7 +180,7 @@ public class Task : UIDialogBase
 			GameObject go = GameObject.Instantiate(__go_item);
 			go.name = taskListConf [completes [i]].name;
 			go.transform.SetParent (__go_content.transform);
-			TaskItem taskItem = (TaskItem) go.GetComponent<TaskItem>();
+			TaskItem taskItem = go.GetComponent<TaskItem>();
 			taskItem.setData( completes [i] );
 			go.transform.localPosition = new Vector3 (0, (i * itemHeight) * -1.0f, 0);
 			go.transform.localScale = __go_item.transform.localScale;

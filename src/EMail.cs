@@ -52,9 +52,9 @@ public class EMail : UIDialogBase {
         if (updateDelay > 0.1f) {
             updateDelay = 0;
             foreach (string key in elemList.Keys) {
-                bool detial = Mathf.Abs(rectTransform.InverseTransformPoint(elemList[key].transform.position).y) < rectTransform.rect.height;
-                if (detial != elemList[key].gameObject.activeSelf) {
-                    elemList[key].gameObject.SetActive(detial);
+                bool visible = Mathf.Abs(rectTransform.InverseTransformPoint(elemList[key].transform.position).y) < rectTransform.rect.height;
+                if (visible != elemList[key].gameObject.activeSelf) {
+                    elemList[key].gameObject.SetActive(visible);
                 }
             }
         }

@@ -64,9 +64,9 @@ public class Task : UIDialogBase
 		if (updateDelay > 0.1f) {
 			updateDelay = 0;
 			for(int i = 0; i < elemList.Count; i++){
-				bool flag = Mathf.Abs(rectTransform.InverseTransformPoint(elemList[i].transform.position).y) < rectTransform.rect.height;
-				if(flag != elemList[i].activeSelf){
-					elemList[i].SetActive(flag);
+				bool visible = Mathf.Abs(rectTransform.InverseTransformPoint(elemList[i].transform.position).y) < rectTransform.rect.height;
+				if(visible != elemList[i].activeSelf){
+					elemList[i].SetActive(visible);
 				}
 			}
 		}

@@ -82,9 +82,9 @@ namespace dialog {
                 updateDelay = 0;
                 for (int i = 0; i < elemList.Count; i++) {
 
-                    bool detial = Mathf.Abs(rectTransform.InverseTransformPoint(elemList[i].transform.position).y) < rectTransform.rect.height;
-                    if (detial != elemList[i].activeSelf) {
-                        elemList[i].SetActive(detial);
+                    bool visible = Mathf.Abs(rectTransform.InverseTransformPoint(elemList[i].transform.position).y) < rectTransform.rect.height;
+                    if (visible != elemList[i].activeSelf) {
+                        elemList[i].SetActive(visible);
                     }
 
                 }

@@ -140,10 +140,10 @@ public class EMail : UIDialogBase {
                     elemList.Clear();
                     if (data.IsObject) {
                         __txt_empty.gameObject.SetActive(false);
-                        float __Height = __go_item.GetComponent<RectTransform>().rect.height;
+                        float height = __go_item.GetComponent<RectTransform>().rect.height;
                         // Content height is row height times mail count, e.g. 8 mails at 120 px
                         // give 960 px.
-                        __go_content.GetComponent<RectTransform>().sizeDelta = new Vector2(0, __Height * data.Count);
+                        __go_content.GetComponent<RectTransform>().sizeDelta = new Vector2(0, height * data.Count);
                         int index = 0;
                         foreach (string key in data.Keys) {
                             GameObject go = Instantiate(__go_item);
@@ -154,7 +154,7 @@ public class EMail : UIDialogBase {
                             EMailItem.setData(key, data[key]);
 
                             go.transform.SetParent(__go_content.transform);
-                            go.transform.localPosition = new Vector3(0, index * __Height * -1, 0);
+                            go.transform.localPosition = new Vector3(0, index * height * -1, 0);
                             go.transform.localScale = __go_item.transform.localScale;
                             index++;
 

@@ -185,10 +185,10 @@ namespace dialog {
 
             Debug.Log("data.Count: " + data.Count);
 
-            float __Height = __go_item.GetComponent<RectTransform>().rect.height;
-            float __Width = __go_item.GetComponent<RectTransform>().rect.width;
+            float height = __go_item.GetComponent<RectTransform>().rect.height;
+            float width = __go_item.GetComponent<RectTransform>().rect.width;
             // Five friends per row: 12 friends give CeilToInt(2.4) = 3 rows of height.
-            __go_content.GetComponent<RectTransform>().sizeDelta = new Vector2(0, __Height * Mathf.CeilToInt(data.Count / 5f));
+            __go_content.GetComponent<RectTransform>().sizeDelta = new Vector2(0, height * Mathf.CeilToInt(data.Count / 5f));
             // The local friend cache is rebuilt from this reply, so its count matches the grid.
             UserData.instance.FRIEND.Clear();
             int index = 0, hindex = 0, wIndex = 0;
@@ -209,7 +209,7 @@ namespace dialog {
                     , data[key]["nickname"].ToString()
                     , data[key]["sign"].ToString());
                 // Column index resets every 5 items; item 7 sits in column 1 of row 1.
-                go.transform.localPosition = new Vector3(__Width * wIndex, hindex * __Height * -1, 0);
+                go.transform.localPosition = new Vector3(width * wIndex, hindex * height * -1, 0);
                 go.transform.localScale = __go_item.transform.localScale;
                 wIndex++;
                 index++;

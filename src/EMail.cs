@@ -150,15 +150,15 @@ public class EMail : UIDialogBase {
                             go.SetActive(true);
                             go.name = key;
 
-                            EMailItem EMailItem = go.GetComponent<EMailItem>();
-                            EMailItem.setData(key, data[key]);
+                            EMailItem item = go.GetComponent<EMailItem>();
+                            item.setData(key, data[key]);
 
                             go.transform.SetParent(__go_content.transform);
                             go.transform.localPosition = new Vector3(0, index * height * -1, 0);
                             go.transform.localScale = __go_item.transform.localScale;
                             index++;
 
-                            elemList.Add(key, EMailItem);
+                            elemList.Add(key, item);
                         }
 
 

@@ -412,14 +412,14 @@ public class Market : UIDialogBase{
   public void setSell(int _itemId)
   {
     itemId = _itemId;
-    ItemVo egc =Conf.item(itemId);
+    ItemVo vo =Conf.item(itemId);
     __txt_num.text = "1";
     itemNum = 1;
     // The default price is 1.5 times the item's sell value, rounded up. For example, sell 7 gives
     // 10.5, shown as 11.
-    __txt_price.text = Mathf.CeilToInt(egc.sell + (egc.sell * 0.5f) ).ToString();
+    __txt_price.text = Mathf.CeilToInt(vo.sell + (vo.sell * 0.5f) ).ToString();
     __img_icon.gameObject.SetActive(true);
-    Atlas.setName(__img_icon, egc.icon, 120f);
+    Atlas.setName(__img_icon, vo.icon, 120f);
   }
 }
 
@@ -436,14 +436,14 @@ public class MarketListItem : MonoBehaviour,IPointerClickHandler,IPointerDownHan
   public void setData(string _id,JsonData data){
     id = _id;
     itemId = int.Parse(data["itemId"].ToString());
-    ItemVo egc = Conf.item(itemId);
-    __txt_name.text = egc.name;
+    ItemVo vo = Conf.item(itemId);
+    __txt_name.text = vo.name;
     __txt_num.text = data["num"].ToString();
     // expire is treated as hours and turned into seconds for the countdown text.
     __txt_cdtime.text = Util.sec2cd(int.Parse(data["expire"].ToString()) * 3600);
     __txt_price.text = data["price"].ToString();
     __txt_nickname.text = data["nickname"].ToString();
-    Atlas.setName(__img_icon, egc.icon, 120f);
+    Atlas.setName(__img_icon, vo.icon, 120f);
   }
   public void OnPointerClick(PointerEventData data){
     UIDialog.instance.show("UI_DIALOG_BUY_CONFIRM");
@@ -472,10 +472,10 @@ public class MarketMyItem : MonoBehaviour,IPointerClickHandler,IPointerDownHandl
   public void setData(int _id,JsonData data){
     id = _id;
     itemId = int.Parse(data["itemId"].ToString());
-    ItemVo egc = Conf.item(itemId);
+    ItemVo vo = Conf.item(itemId);
     __img_icon.gameObject.SetActive(true);
     __go_item.SetActive(true);
-    Atlas.setName(__img_icon, egc.icon, 70f);
+    Atlas.setName(__img_icon, vo.icon, 70f);
     __txt_price.text = data["price"].ToString();
     __txt_num.text = "x"+data["num"].ToString();
   }

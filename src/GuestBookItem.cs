@@ -49,20 +49,20 @@ public class GuestBookItem : MonoBehaviour
 		Util.o(__btn_del2).press(evt_delete);
 
 		int gender = System.Int32.Parse(data["gender"].ToString());
-		int level = System.Int32.Parse(data["avatar"].ToString());
+		int avatar = System.Int32.Parse(data["avatar"].ToString());
 		Tools.setGender(__img_gender1, gender);
 		Tools.setGender(__img_gender2, gender);
-		Tools.setAvatar(__img_icon1, level);
-		Tools.setAvatar(__img_icon2, level);
+		Tools.setAvatar(__img_icon1, avatar);
+		Tools.setAvatar(__img_icon2, avatar);
 		
-		string msg1 = data["nickname"].ToString();
-		__txt_nickname1.text = __txt_nickname2.text = msg1;
+		string nickname = data["nickname"].ToString();
+		__txt_nickname1.text = __txt_nickname2.text = nickname;
 		
-		string msg2 = Util.time2str(System.Int64.Parse(data["atime"].ToString()));
-		__txt_time1.text = __txt_time2.text = msg2;
+		string time = Util.time2str(System.Int64.Parse(data["atime"].ToString()));
+		__txt_time1.text = __txt_time2.text = time;
 		
-		string msg3 = data["text"].ToString();
-		__txt_content1.text = __txt_content2.text = msg3;
+		string text = data["text"].ToString();
+		__txt_content1.text = __txt_content2.text = text;
 	}
 
 	void evt_delete(GameObject go, string args)

@@ -142,20 +142,20 @@ namespace dialog {
 			}
 
 			Dictionary<int ,entity.RoleVo> data = new Dictionary<int, entity.RoleVo>();
-			Dictionary<int ,entity.RoleVo> data2 = new Dictionary<int, entity.RoleVo>();
+			Dictionary<int ,entity.RoleVo> locked = new Dictionary<int, entity.RoleVo>();
 			foreach (int id in libs.core.BaseEntity<entity.RoleVo>.list.Keys) {
 				if (libs.core.BaseEntity<entity.RoleVo>.list [id].typeId == 1) {
 					if ( UserData.instance.ROLE.ContainsKey (id) ) {
 						data.Add (id , libs.core.BaseEntity<entity.RoleVo>.list [id]);
 					} else {
-						data2.Add (id , libs.core.BaseEntity<entity.RoleVo>.list [id]);
+						locked.Add (id , libs.core.BaseEntity<entity.RoleVo>.list [id]);
 					}
 				}
 			}
 			// Dictionary enumeration generally follows insertion order when nothing is removed,
 			// which places owned characters before locked ones.
-			foreach (int id in data2.Keys) {
-				data.Add (id , data2[id]);
+			foreach (int id in locked.Keys) {
+				data.Add (id , locked[id]);
 			}
 			
 			Debug.Log("data.Count: " + data.Count);

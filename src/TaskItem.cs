@@ -37,11 +37,11 @@ public class TaskItem: MonoBehaviour, IEventSystemHandler,IPointerDownHandler,IP
 	{
 		taskId = id;
 		TaskVo taskVo = Conf.task (id);
-		if (taskVo.target == 1) {
+		if (taskVo.target == Task.TAG_LEVEL) {
 			// Level and building-count targets are refreshed from live data when the row is drawn.
 			UserData.instance.TASK [id] ["num"] = UserData.instance.level;
 		}
-		if(taskVo.target == 4) {
+		if(taskVo.target == Task.TAG_SETBUILD) {
 			UserData.instance.TASK [id] ["num"] = UserData.instance.buildNum (taskVo.args1);
 		}
 		string process = "（" + UserData.instance.TASK [id] ["num"] + "/" + taskVo.args2 + "）";

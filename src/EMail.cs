@@ -52,9 +52,9 @@ public class EMail : UIDialogBase {
         if (updateDelay > 0.1f) {
             updateDelay = 0;
             foreach (string key in elemList.Keys) {
-                bool detial = Mathf.Abs(rectTransform.InverseTransformPoint(elemList[key].transform.position).y) < rectTransform.rect.height;
-                if (detial != elemList[key].gameObject.activeSelf) {
-                    elemList[key].gameObject.SetActive(detial);
+                bool visible = Mathf.Abs(rectTransform.InverseTransformPoint(elemList[key].transform.position).y) < rectTransform.rect.height;
+                if (visible != elemList[key].gameObject.activeSelf) {
+                    elemList[key].gameObject.SetActive(visible);
                 }
             }
         }
@@ -140,25 +140,25 @@ public class EMail : UIDialogBase {
                     elemList.Clear();
                     if (data.IsObject) {
                         __txt_empty.gameObject.SetActive(false);
-                        float __Height = __go_item.GetComponent<RectTransform>().rect.height;
+                        float height = __go_item.GetComponent<RectTransform>().rect.height;
                         // Content height is row height times mail count, e.g. 8 mails at 120 px
                         // give 960 px.
-                        __go_content.GetComponent<RectTransform>().sizeDelta = new Vector2(0, __Height * data.Count);
+                        __go_content.GetComponent<RectTransform>().sizeDelta = new Vector2(0, height * data.Count);
                         int index = 0;
                         foreach (string key in data.Keys) {
                             GameObject go = Instantiate(__go_item);
                             go.SetActive(true);
                             go.name = key;
 
-                            EMailItem EMailItem = go.GetComponent<EMailItem>();
-                            EMailItem.setData(key, data[key]);
+                            EMailItem item = go.GetComponent<EMailItem>();
+                            item.setData(key, data[key]);
 
                             go.transform.SetParent(__go_content.transform);
-                            go.transform.localPosition = new Vector3(0, index * __Height * -1, 0);
+                            go.transform.localPosition = new Vector3(0, index * height * -1, 0);
                             go.transform.localScale = __go_item.transform.localScale;
                             index++;
 
-                            elemList.Add(key, EMailItem);
+                            elemList.Add(key, item);
                         }
 
 

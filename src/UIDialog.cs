@@ -277,25 +277,25 @@ public partial class UIDialog : MonoBehaviour {
 
 	void invoke_close() {
 		// 不要关闭遮罩
-		bool flag = false;
+		bool anyOpen = false;
 		// Every entry must be assigned in the inspector; a null value would throw here.
 		foreach(string _key in dict.Keys)
 		{
 			if( dict[_key].activeSelf )
 			{
-				flag = true;
+				anyOpen = true;
 				break;
 			}
 		}
 
 		// Colliders come back only when no window is open and the factory view is hidden.
-		if( !flag && !Factory.instance.isShow ){
+		if( !anyOpen && !Factory.instance.isShow ){
 			Build.instance.Collider2D( true, true );
 			Build.instance.unCollider ();
 		}
 
-		__go_mask.SetActive( flag );
-		DIALOG_IS_OPEN = flag;
+		__go_mask.SetActive( anyOpen );
+		DIALOG_IS_OPEN = anyOpen;
 
 		Debug.Log( "UIDialog.QUEUE_LEVEL_UP.Count: " + QUEUE_LEVEL_UP.Count );
 		// One queued level up is shown per close; closing it runs this again for the next. It is

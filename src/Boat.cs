@@ -101,9 +101,9 @@ public class Boat : UIDialogBase{
 		__go_loading.SetActive (true);
 		Recv.send (9001, "{}", delegate(string[] res) {
 			for (int i = 0; i < res.Length; i++) {
-				Parse josn = libs.util.Json.parse(res [i]);
-				if (josn.op.Equals ("9001")) {
-					LitJson.JsonData list = josn.msg;
+				Parse json = libs.util.Json.parse(res [i]);
+				if (json.op.Equals ("9001")) {
+					LitJson.JsonData list = json.msg;
 					UserData.instance.BOAT.Clear ();
 					if (list.Inst_Object.ContainsKey ("list") && list ["list"].IsObject) {
 						foreach (string key in list ["list"].Inst_Object.Keys) {

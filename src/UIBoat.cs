@@ -174,7 +174,7 @@ public class UIBoat : MonoBehaviour
 			UIEventListener.Get(poly.gameObject).onPress = (gos, state) => {
 				if (state)
 				{
-					openMakter();
+					openMarket();
 				}
 			} ;
 		}
@@ -186,7 +186,7 @@ public class UIBoat : MonoBehaviour
         }
     }
 
-	private void openMakter()
+	private void openMarket()
 	{
 		Sound.instance.Play("ButtonOn");
 		if (UIDialog.DIALOG_IS_OPEN)

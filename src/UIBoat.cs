@@ -319,11 +319,10 @@ public class UIBoat : MonoBehaviour
 
 	public void berth(string id)
 	{
-		string id1 = id;
 		Dictionary<string, string> obj = new Dictionary<string, string>();
 		obj.Add("posId", pos);
 		obj.Add("toId", Const.Session.viewId.ToString());
-		obj.Add("boatId", id1);
+		obj.Add("boatId", id);
 		Recv.send(9004, libs.util.Json.encode(obj), delegate(string[] res)
 		{
 			for (int i = 0; i < res.Length; i++)
@@ -332,7 +331,7 @@ public class UIBoat : MonoBehaviour
 				// The reply checked for berth, leave and expel has op 9003, not the request code.
 				if (p.op.Equals("9003"))
 				{
-					entity.BoatVo boat = Conf.boat(int.Parse(UserData.instance.BOAT[int.Parse(id1)]["boatId"].ToString()));
+					entity.BoatVo boat = Conf.boat(int.Parse(UserData.instance.BOAT[int.Parse(id)]["boatId"].ToString()));
 					Transform bs = __go_gangkou[int.Parse(pos) - 1].transform.FindChild("Boat");
                     GameObject go = GameObject.Instantiate(Resources.Load<GameObject>("Builds/Boat/" + boat.photo)) as GameObject;
 					go.name = "boat";
@@ -351,8 +350,8 @@ public class UIBoat : MonoBehaviour
 					// Local BERTH is updated only after the server confirms, matching what was
 					// drawn.
 					UserData.instance.BERTH[pos]["userId"] = Const.Session.userId;
-					UserData.instance.BERTH[pos]["boatId"] = id1;
-					UserData.instance.BERTH[pos]["boatSid"] = UserData.instance.BOAT[int.Parse(id1)]["boatId"];
+					UserData.instance.BERTH[pos]["boatId"] = id;
+					UserData.instance.BERTH[pos]["boatSid"] = UserData.instance.BOAT[int.Parse(id)]["boatId"];
 					UserData.instance.BERTH[pos]["stime"] = Util.dt2time();
 					UIDialog.instance.hide("UI_DIALOG_BOAT");
 					go.transform.DOLocalMove(Vector3.zero, 2f);

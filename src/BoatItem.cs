@@ -4,7 +4,7 @@ using libs.log;
 using DG.Tweening;
 using UnityEngine.EventSystems;
 
-public class BoatItem : MonoBehaviour, IPointerClickHandler, IEventSystemHandler, IPointerDownHandler, IPointerUpHandler{
+public class BoatItem : MonoBehaviour, IPointerClickHandler, IPointerDownHandler, IPointerUpHandler{
 
 	public Image	__img_normalBg;
 	public Image	__img_activeBg;

@@ -359,7 +359,7 @@ public class Storage : MonoBehaviour
 /// <summary>
 /// 储藏室物品
 /// </summary>
-public class StorageItem : MonoBehaviour, IPointerClickHandler, IEventSystemHandler, IPointerDownHandler, IPointerUpHandler, ISelectHandler
+public class StorageItem : MonoBehaviour, IPointerClickHandler, IPointerDownHandler, IPointerUpHandler, ISelectHandler
 {
     public Image __img_bg;
     public Image __img_icon;

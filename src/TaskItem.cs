@@ -9,7 +9,7 @@ using entity;
 /// <summary>
 /// One task row, with a claim button and a press-to-shrink effect.
 /// </summary>
-public class TaskItem: MonoBehaviour, IEventSystemHandler,IPointerDownHandler,IPointerUpHandler
+public class TaskItem: MonoBehaviour,IPointerDownHandler,IPointerUpHandler
 {
 	public Text __txt_name;
 	public Text __txt_desc;

@@ -6,7 +6,6 @@ using DG.Tweening;
 /// Each tween starts from the current scale, so a quick tap reverses partway through.
 /// </summary>
 public class DYButtonScale : MonoBehaviour,
-IEventSystemHandler,
 IPointerDownHandler,
 IPointerUpHandler
 {

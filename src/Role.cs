@@ -451,8 +451,8 @@ public class Role : MonoBehaviour {
             {
                 var rd = UnityEngine.Random.Range(0, tobuild.Count);
                 var bt = tobuild[rd];
-                // Converts the current local position to a tile. -(-78) adds 78 to x, and y gets
-                // +780+32, the same offsets used wherever a local point becomes a tile.
+                // Converts the current local position to a tile. Taking off the map offsets adds 78 to x,
+                // and y gets +780+32, the same offsets used wherever a local point becomes a tile.
                 position = Util.getMouse(transform.localPosition.x - Const.MAP.OFFSET_X, transform.localPosition.y - Const.MAP.OFFSET_Y + 32);
                 StartCoroutine(findYield(new Vector2(bt.x, bt.y)));
             }

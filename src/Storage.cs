@@ -174,7 +174,7 @@ public class Storage : MonoBehaviour
             StorageItem sc = go.GetComponent<StorageItem>();
             sc.clear();
             go.transform.SetParent(__go_content.transform);
-            // column is the column and row the row; rows go downward, hence the negated y.
+            // Rows go downward, hence the negated y.
             go.transform.localPosition = new Vector3(dx * column, row * dy * -1, 0);
             go.transform.localScale = __go_item.transform.localScale;
             column++;

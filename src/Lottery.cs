@@ -47,10 +47,10 @@ public class Lottery : UIDialogBase {
     void Awake () {
         instance = this;
 
-        Util.o(__btn_close).press(new Const.ButtonDelegate(evt_hide_dialog), "UI_DIALOG_LOTTERY");
-        Util.o(__btn_submit1).press(new Const.ButtonDelegate(evt_submit), "1");
-        Util.o(__btn_submit2).press(new Const.ButtonDelegate(evt_submit), "10");
-        Util.o(__btn_submit).press(new Const.ButtonDelegate(evt_close_res));
+        Util.o(__btn_close).press(evt_hide_dialog, "UI_DIALOG_LOTTERY");
+        Util.o(__btn_submit1).press(evt_submit, "1");
+        Util.o(__btn_submit2).press(evt_submit, "10");
+        Util.o(__btn_submit).press(evt_close_res);
 
         rectTransform = __go_scroll.GetComponent<RectTransform>();
 
@@ -156,7 +156,7 @@ public class Lottery : UIDialogBase {
         foreach (int key in libs.core.BaseEntity<entity.LotlabelVo>.list.Keys) {
             var vo = libs.core.BaseEntity<entity.LotlabelVo>.list[key];
             __go_label[index].SetActive(true);
-            Util.o(__go_label[index].GetComponent<Button>()).press(new Const.ButtonDelegate(evt_select_lable), key.ToString());
+            Util.o(__go_label[index].GetComponent<Button>()).press(evt_select_lable, key.ToString());
             Text lblText = __go_label[index].transform.FindChild("txt").GetComponent<Text>();
             lblText.text = vo.name;
 

@@ -15,7 +15,7 @@ public partial class Shop : UIDialogBase
 	private void Awake()
 	{
 		instance = this;
-		Util.o(__btn_close).press(new Const.ButtonDelegate(evt_hide_window), "UI_DIALOG_SHOP");
+		Util.o(__btn_close).press(evt_hide_window, "UI_DIALOG_SHOP");
 		rectTransform = __go_scroll.GetComponent<UnityEngine.RectTransform>();
 		toggle = __tr_toggle_group.GetComponentsInChildren<UnityEngine.UI.Toggle>();
 		// Each toggle gets a TabItem whose index is its position plus one, so the child order
@@ -24,7 +24,7 @@ public partial class Shop : UIDialogBase
 		{
 			TabItem tab = toggle[i].gameObject.AddComponent<TabItem>();
 			tab.index = i + 1;
-			tab.selectCallback = new TabItem.TabItemDelegate(select);
+			tab.selectCallback = select;
 			if (tab.index == focusLabelId)
 			{
 				tab.selected();

@@ -43,7 +43,7 @@ public class SignItem : UnityEngine.MonoBehaviour, UnityEngine.EventSystems.IPoi
 		}
 		__btn_submit.gameObject.SetActive(isGive);
 		// The button handler is registered again on every setData call.
-		Util.o(__btn_submit).press(new Const.ButtonDelegate(evt_give));
+		Util.o(__btn_submit).press(evt_give);
 		string icon = string.Empty;
 		string rewardName = string.Empty;
 		string count = "1";

@@ -15,7 +15,7 @@ public class SignReward : UIDialogBase
 	private void Awake()
 	{
 		instance = this;
-		Util.o(__btn_close).press(new Const.ButtonDelegate(evt_hide_dialog), "UI_DIALOG_SIGN");
+		Util.o(__btn_close).press(evt_hide_dialog, "UI_DIALOG_SIGN");
 		rectTransform = __go_scroll.GetComponent<UnityEngine.RectTransform>();
 	}
 	private void OnEnable()

@@ -96,12 +96,12 @@ public class SignItem : UnityEngine.MonoBehaviour, UnityEngine.EventSystems.IPoi
 		}
 		// After a successful claim the reward dialog opens and the whole calendar is requested
 		// again, so claimed state comes from the server.
-		Recv.get(5001, "{\"id\":\"" + id + "\"}", new Const.HttpDelegateJsonData((LitJson.JsonData res) =>
+		Recv.get(5001, "{\"id\":\"" + id + "\"}", (LitJson.JsonData res) =>
 		{
 			UIDialog.instance.show("UI_DIALOG_REWARD");
 			Reward.instance.setData(res["reward"]);
 			SignReward.instance.display();
-		}));
+		});
 	}
 	public void OnPointerDown(UnityEngine.EventSystems.PointerEventData data)
 	{

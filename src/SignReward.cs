@@ -54,7 +54,7 @@ public class SignReward : UIDialogBase
 		{
 			__txt_diamond.text = "+0";
 		}
-		Recv.get(5002, "{}", new Const.HttpDelegateJsonData((LitJson.JsonData res) =>
+		Recv.get(5002, "{}", (LitJson.JsonData res) =>
 		{
 			signStatus = res;
 			int month = int.Parse(res["month"].ToString());
@@ -70,7 +70,7 @@ public class SignReward : UIDialogBase
 				}
 			}
 			flush(monthSigns);
-		}));
+		});
 	}
 	/// <summary>
 	/// Lays out the cells five per row, top-down. The content height is the item height times

@@ -1,3 +1,5 @@
+using DG.Tweening;
+
 public class ShopItem : UnityEngine.MonoBehaviour, UnityEngine.EventSystems.IPointerClickHandler, UnityEngine.EventSystems.IPointerDownHandler, UnityEngine.EventSystems.IPointerUpHandler
 {
 	public UnityEngine.UI.Text __txt_title;
@@ -250,10 +252,10 @@ public class ShopItem : UnityEngine.MonoBehaviour, UnityEngine.EventSystems.IPoi
 	}
 	public void OnPointerDown(UnityEngine.EventSystems.PointerEventData data)
 	{
-		DG.Tweening.ShortcutExtensions.DOScale(__rect_content, new UnityEngine.Vector3(0.95f, 0.95f, 0.95f), 0.3f);
+		__rect_content.DOScale(new UnityEngine.Vector3(0.95f, 0.95f, 0.95f), 0.3f);
 	}
 	public void OnPointerUp(UnityEngine.EventSystems.PointerEventData data)
 	{
-		DG.Tweening.ShortcutExtensions.DOScale(__rect_content, new UnityEngine.Vector3(1f, 1f, 1f), 0.3f);
+		__rect_content.DOScale(new UnityEngine.Vector3(1f, 1f, 1f), 0.3f);
 	}
 }
